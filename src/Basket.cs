@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class Basket : CommandReceiver
+{
+	public MeshRenderer rend;
+
+	public Item rootItem;
+
+	public Transform rootT;
+
+	public Transform itemSpawner;
+
+	public Vector2 area;
+
+	private List<Item> order = new List<Item>();
+
+	public override KeyCode[] kcodes => new KeyCode[0];
+
+	public override string[] rTag => new string[2] { "attach", "unattach" };
+
+	/// <summary>
+	/// Attaches the small free items inside the basket bounds so they move with it.
+	/// </summary>
+	public void LockBound()
+	{
+		UnLockBound();
+		order.Clear();
+		// Bounds are read with rotation zeroed so they stay tight, then the rotation is restored
+		// for the cast.
+		Quaternion rotation = ((Component)rend).transform.rotation;
+		((Component)rend).transform.eulerAngles = default(Vector3);
+		Bounds bounds = ((Renderer)rend).bounds;
+		((Component)rend).transform.rotation = rotation;
+		// A zero-distance box cast only finds what overlaps the box.
+		RaycastHit[] array = Physics.BoxCastAll(bounds.center, bounds.extents, base.transform.up, ((Component)rend).transform.rotation, 0f);
+		if (array == null || array.Length == 0)
+		{
+			return;
+		}
+		for (int i = 0; i < array.Length; i++)
+		{
+			Item component = ((Component)array[i].transform).GetComponent<Item>();
+			// Takes only items of volume 0.027 or less that are not baskets and not busy.
+			if (component != null && !(component.itemVolume > 0.027f) && ((Component)component).GetComponent<Basket>() == null && !component.busy)
+			{
+				component.Attach(rootT);
+				order.Add(component);
+			}
+		}
+	}
+
+	public override void OnReceiveCommand(string tag, object source, object arg)
+	{
+		switch (tag)
+		{
+		case "attach":
+			LockBound();
+			break;
+		case "unattach":
+			UnLockBound();
+			break;
+		}
+	}
+
+	public override void OnReceiveCommand(KeyCode code, object source, object arg)
+	{
+	}
+
+	public void UnLockBound()
+	{
+		Utils.Modify(order, delegate(Item x)
+		{
+			if (x != null)
+			{
+				x.UnAttach(rootT);
+			}
+		});
+	}
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+
+using System.Collections.Generic;
+using System;
+
+/// <summary>
+/// At Start, groups child renderers by shared mesh and destroys them. Every frame it redraws each
+/// group instanced, using the first renderer's material and the world matrices captured at Start.
+/// </summary>
+public class FastInstancer:MonoBehaviour {
+    MeshRenderer[] objects;
+    List<Mesh> filters;
+    Dictionary<Mesh,Tuple<Material,List<Matrix4x4>>> objs;
+    void Start() {
+        filters=new List<Mesh>();
+        objects=GetComponentsInChildren<MeshRenderer>();
+        objs=new Dictionary<Mesh,Tuple<Material,List<Matrix4x4>>>();
+        Utils.Modify(objects,delegate (MeshRenderer x) {
+            Mesh mesh=x.GetComponent<MeshFilter>().sharedMesh;
+            if (!objs.ContainsKey(mesh)) {
+                objs.Add(mesh,new Tuple<Material,List<Matrix4x4>>(x.sharedMaterial,new List<Matrix4x4>() { x.transform.localToWorldMatrix }));
+                filters.Add(mesh);
+            }
+            else {
+                objs[mesh].Item2.Add(x.transform.localToWorldMatrix);
+            }
+            Destroy(x.gameObject);
+        });
+    }
+    void Update() {
+        // Only submesh 0 of each mesh is drawn.
+        Utils.Modify(filters,x=>Graphics.DrawMeshInstanced(x,0,objs[x].Item1,objs[x].Item2.ToArray()));
+    }
+}
