@@ -17,6 +17,7 @@ public class RigidController : MonoBehaviour
 	private void Awake()
 	{
 		rigid = GetComponent<Rigidbody>();
+		coll = GetComponent<CapsuleCollider>();
 		// Starts with a large downward velocity so the body drops onto the ground at once.
 		rigid.velocity = -Vector3.up * 30000f;
 	}

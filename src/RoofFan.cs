@@ -6,8 +6,6 @@ public class RoofFan : MonoBehaviour
 
 	private void FixedUpdate()
 	{
-		// Uses smoothDeltaTime rather than fixedDeltaTime, so the spin rate follows the smoothed
-		// frame time.
-		base.transform.localEulerAngles += perSecRot * Time.smoothDeltaTime;
+		base.transform.localEulerAngles += perSecRot * Time.fixedDeltaTime;
 	}
 }

@@ -1,0 +1,4 @@
+public interface IBusy
+{
+    void Free(ItemBusy flag);
+}

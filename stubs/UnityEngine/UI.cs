@@ -1,0 +1,113 @@
+// Stand-in for the Unity engine: the UI classes (UnityEngine.UI), UnityEvent (UnityEngine.Events)
+// and the pointer events (UnityEngine.EventSystems). Nothing is drawn; values are held.
+using System;
+using System.Collections.Generic;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+    public static class RectTransformUtility
+    {
+        // Screen-space overlay: the screen point less the rect's world position, in its scale.
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            Vector3 p = rect.InverseTransformPoint(new Vector3(screenPoint.x, screenPoint.y, rect.position.z));
+            localPoint = new Vector2(p.x, p.y);
+            return true;
+        }
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void Awake() { }
+        protected virtual void OnEnable() { }
+        protected virtual void Start() { }
+        protected virtual void OnDisable() { }
+        protected virtual void OnDestroy() { }
+    }
+
+    public class EventSystem : UIBehaviour { }
+
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem) { }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public enum InputButton { Left, Right, Middle }
+        public InputButton button;
+        public Vector2 position;
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+    }
+
+    public interface IEventSystemHandler { }
+    public interface IDragHandler : IEventSystemHandler
+    {
+        void OnDrag(PointerEventData eventData);
+    }
+    public interface IPointerDownHandler : IEventSystemHandler
+    {
+        void OnPointerDown(PointerEventData eventData);
+    }
+}
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    [Serializable]
+    public class UnityEvent
+    {
+        [NonSerialized] List<UnityAction> calls;
+        List<UnityAction> Calls => calls ??= new List<UnityAction>();
+        public void AddListener(UnityAction call) => Calls.Add(call);
+        public void RemoveListener(UnityAction call) => Calls.Remove(call);
+        public void RemoveAllListeners() => Calls.Clear();
+        public void Invoke()
+        {
+            foreach (var c in Calls.ToArray()) c();
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0>
+    {
+        [NonSerialized] List<UnityAction<T0>> calls;
+        List<UnityAction<T0>> Calls => calls ??= new List<UnityAction<T0>>();
+        public void AddListener(UnityAction<T0> call) => Calls.Add(call);
+        public void RemoveListener(UnityAction<T0> call) => Calls.Remove(call);
+        public void Invoke(T0 arg)
+        {
+            foreach (var c in Calls.ToArray()) c(arg);
+        }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public class Graphic : UIBehaviour
+    {
+        public Color color = Color.white;
+        public RectTransform rectTransform => (RectTransform)transform;
+    }
+
+    public class MaskableGraphic : Graphic { }
+
+    public class Image : MaskableGraphic
+    {
+        public float fillAmount = 1f;
+    }
+
+    public class Text : MaskableGraphic
+    {
+        public string text = "";
+        public int fontSize = 14;
+        // One line of fontSize for each line of the text.
+        public float preferredHeight => string.IsNullOrEmpty(text) ? 0 : text.Split('\n').Length * fontSize;
+    }
+}
