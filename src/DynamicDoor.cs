@@ -6,9 +6,10 @@ using UnityEngine.Events;
 /// Door held rigid by a FixedJoint while closed; interacting swaps in a HingeJoint rebuilt from the
 /// one captured in Awake and pushes the door open, interacting again pushes it back.
 /// </summary>
-public class DynamicDoor : Raycast
+public class DynamicDoor : Door
 {
     public bool opened { get; private set; } = false;
+    public override bool actuallyClosed => !opened;
     [SerializeField] float direction = 1;
     [SerializeField] bool disableCollOnOpen = true;
     [SerializeField] bool invertClose = false;

@@ -64,7 +64,7 @@ public class ErrorHandler:MonoBehaviour {
             corut.StartCoroutine(shower());
         }
     }
-    public void ShowError(int code,ErrorType ertype,bool queued) {
+    public void ShowError(int code,ErrorType ertype=ErrorType.Neutral,bool queued=false) {
         ShowError(Language.ReadSentence(code,true),ertype,queued);
     }
     public void ShowError(string text,ErrorType ertype,bool queued) {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 public static class Utils
 {
@@ -17,5 +18,37 @@ public static class Utils
         {
             act(list[i], i);
         }
+    }
+
+    /// <summary>
+    /// Runs the action that many frames later.
+    /// </summary>
+    public static void LateStart(int frames, Action act)
+    {
+        Sing<GlobalLoader>.get.Updater(() =>
+        {
+            if (--frames > 0)
+            {
+                return false;
+            }
+            act();
+            return true;
+        });
+    }
+
+    /// <summary>
+    /// The Euler angles of the rotation, each in -180..180.
+    /// </summary>
+    public static Vector3 eulerRotation(Quaternion rot)
+    {
+        Vector3 e = rot.eulerAngles;
+        for (int i = 0; i < 3; i++)
+        {
+            if (e[i] > 180f)
+            {
+                e[i] -= 360f;
+            }
+        }
+        return e;
     }
 }

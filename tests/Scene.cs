@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -40,6 +41,46 @@ public abstract class Scene : IDisposable
     protected static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-4f)
     {
         Assert.True((expected - actual).magnitude < tolerance, $"expected {expected}, got {actual}");
+    }
+
+    // Sets a field as the scene would, before the object wakes.
+    protected static void Set(object target, string field, object value)
+    {
+        for (var t = target.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (f != null)
+            {
+                f.SetValue(target, value);
+                return;
+            }
+        }
+        throw new MissingFieldException(field);
+    }
+
+    // The player with his camera, controller and audio source, and the loader of the scene.
+    protected static Player MakePlayer(Vector3 position = default)
+    {
+        if (Sing<GlobalLoader>.get == null) Make("loader").AddComponent<GlobalLoader>().items = new Item[0];
+        var go = Make("player", position);
+        go.AddComponent<CharacterController>();
+        go.AddComponent<AudioSource>();
+        Make("camera", position + Vector3.up * 0.7f, go.transform).AddComponent<Camera>();
+        return go.AddComponent<Player>();
+    }
+
+    protected static void Look(Player pl, Vector3 point)
+    {
+        pl.cam.transform.rotation = Quaternion.LookRotation(point - pl.cam.transform.position);
+        Frames(1);
+    }
+
+    protected static void Press(KeyCode key)
+    {
+        Input.SetKey(key, true);
+        Frames(1);
+        Input.SetKey(key, false);
+        Frames(1);
     }
 
     protected static void Frames(int count)

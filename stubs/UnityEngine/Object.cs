@@ -13,7 +13,7 @@ namespace UnityEngine
     {
         [NonSerialized] internal bool destroyed;
         [NonSerialized] internal bool pendingDestroy;
-        public string name { get; set; }
+        public virtual string name { get; set; }
 
         public static bool operator ==(Object a, Object b)
         {
@@ -96,6 +96,19 @@ namespace UnityEngine
             return go;
         }
 
+        // As a scene's object has them: serialized strings, arrays, lists and classes are never null.
+        internal static void FillDefaults(object o)
+        {
+            foreach (var f in Fields(o.GetType()))
+            {
+                Type t = f.FieldType;
+                if (f.DeclaringType.Assembly == typeof(Object).Assembly || !Serialized(f) || typeof(Object).IsAssignableFrom(t) || t.IsValueType || f.GetValue(o) != null) continue;
+                f.SetValue(o, t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(t.GetElementType(), 0)
+                    : t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null ? Activator.CreateInstance(t, true)
+                    : RuntimeHelpers.GetUninitializedObject(t));
+            }
+        }
+
         static bool Serialized(FieldInfo f)
         {
             if (f.IsStatic || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute))) return false;
@@ -175,6 +188,7 @@ namespace UnityEngine
                 if (t != typeof(RectTransform)) AddComponent(t);
         }
 
+        public static GameObject Find(string name) => Engine.objects.Find(g => g.activeInHierarchy && g.name == name);
         public bool activeInHierarchy => !destroyed && activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         public void SetActive(bool value)
@@ -215,6 +229,7 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(t, true);
             c.gameObject = this;
             components.Add(c);
+            FillDefaults(c);
             c.OnAdded();
             if (activeInHierarchy && c is Behaviour b) b.Wake();
             return c;
@@ -259,6 +274,11 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
+        public override string name
+        {
+            get => gameObject.name;
+            set => gameObject.name = value;
+        }
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         internal virtual void OnAdded() { }
 

@@ -21,6 +21,7 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public Transform root => m_Parent == null ? this : m_Parent.root;
+        public bool IsChildOf(Transform p) => this == p || (m_Parent != null && m_Parent.IsChildOf(p));
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
         public void SetParent(Transform p) => SetParent(p, true);

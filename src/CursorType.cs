@@ -1,0 +1,8 @@
+public enum CursorType
+{
+    Default,
+    Take,
+    Cap,
+    Light,
+    Ignition
+}

@@ -1,0 +1,6 @@
+public enum ErrorType
+{
+    Neutral,
+    Positive,
+    Negative
+}

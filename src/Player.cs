@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The player: each frame he casts his camera's ray, interacts with the Raycast it meets, and holds
+/// one item in his hand, whose CommandReceivers he drives.
+/// </summary>
+public class Player : MonoBehaviour, IBusy
+{
+    public Camera cam;
+
+    public CharacterController controller;
+
+    public float castDistance = 3f;
+
+    private AudioSource source;
+
+    private Item current;
+
+    private Raycast looked;
+
+    private float lookedDist;
+
+    private HashSet<ItemBusy> busyFlags = new HashSet<ItemBusy>();
+
+    public IBusy busier => this;
+
+    public string prompt { get; private set; }
+
+    private void Awake()
+    {
+        cam = GetComponentInChildren<Camera>();
+        controller = GetComponent<CharacterController>();
+        source = GetComponent<AudioSource>();
+    }
+
+    public void PlaySound(AudioClip clip, float volume)
+    {
+        source.PlayOneShot(clip, volume);
+    }
+
+    public Item GetCurrentItem()
+    {
+        return current;
+    }
+
+    public Vector3 GetCameraFocusPosition(float distance)
+    {
+        return cam.transform.position + cam.transform.forward * distance;
+    }
+
+    /// <summary>
+    /// The camera's ray, cast on past the held item.
+    /// </summary>
+    public bool PushCast(out RaycastHit hit, float distance)
+    {
+        Vector3 dir = cam.transform.forward;
+        float passed = 0f;
+        while (Physics.Raycast(cam.transform.position + dir * passed, dir, out hit, distance - passed))
+        {
+            if (current == null || !hit.collider.transform.IsChildOf(current.transform))
+            {
+                hit.distance += passed;
+                return true;
+            }
+            passed += hit.distance + 0.001f;
+        }
+        return false;
+    }
+
+    public void Free(ItemBusy flag)
+    {
+        busyFlags.Remove(flag);
+    }
+
+    private void Update()
+    {
+        Raycast target = null;
+        if (PushCast(out RaycastHit hit, castDistance))
+        {
+            target = hit.collider.GetComponentInParent<Raycast>();
+        }
+        if (looked != null && looked != target)
+        {
+            looked.EndRaycast(lookedDist);
+        }
+        looked = target;
+        lookedDist = hit.distance;
+        prompt = null;
+        if (target != null)
+        {
+            ItemHighlight highlight = target.GetComponent<ItemHighlight>();
+            prompt = highlight == null ? null : highlight.GetPrompt(hit.distance, this);
+            target.DuringCast(hit.distance);
+            if (Input.GetKeyDown(Controls.Interact))
+            {
+                target.OnRaycast(hit.distance);
+            }
+        }
+        else if (current != null && Input.GetKeyDown(Controls.Interact))
+        {
+            PutDown();
+        }
+        if (current != null)
+        {
+            foreach (CommandReceiver receiver in current.GetComponentsInChildren<CommandReceiver>())
+            {
+                receiver.OnUpdate();
+                foreach (KeyCode code in receiver.kcodes)
+                {
+                    if (Input.GetKeyDown(code))
+                    {
+                        receiver.OnReceiveCommand(code, this, null);
+                    }
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Takes the item into the free hand, frozen under the camera at its hand pose.
+    /// </summary>
+    public void Take(Item item)
+    {
+        if (current != null || busyFlags.Count > 0)
+        {
+            return;
+        }
+        SendTag(item, "attach");
+        SendTag(item, "transport");
+        current = item;
+        item.busy = true;
+        item.Freeze();
+        item.transform.SetParent(cam.transform);
+        item.transform.localPosition = item.handPos;
+        item.transform.localRotation = Quaternion.Euler(item.handrot);
+    }
+
+    private void PutDown()
+    {
+        if (busyFlags.Count > 0)
+        {
+            return;
+        }
+        Item item = current;
+        current = null;
+        item.transform.SetParent(null);
+        item.transform.position = GetCameraFocusPosition(1f);
+        item.transform.rotation = Quaternion.Euler(0f, cam.transform.eulerAngles.y, 0f);
+        item.Unfreeze();
+        item.busy = false;
+        SendTag(item, "unattach");
+        SendTag(item, "detransport");
+    }
+
+    private void SendTag(Item item, string tag)
+    {
+        foreach (CommandReceiver receiver in item.GetComponentsInChildren<CommandReceiver>())
+        {
+            if (Array.IndexOf(receiver.rTag, tag) >= 0)
+            {
+                receiver.OnReceiveCommand(tag, this, null);
+            }
+        }
+    }
+}
