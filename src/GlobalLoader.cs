@@ -21,6 +21,44 @@ public class GlobalLoader : MonoBehaviour
         updaters.Add(act);
     }
 
+    /// <summary>
+    /// While the owner lives, Escape runs the action when the condition holds.
+    /// </summary>
+    public void WantEscape(MonoBehaviour owner, Action act, Func<bool> condition)
+    {
+        Updater(() =>
+        {
+            if (owner == null)
+            {
+                return true;
+            }
+            if (Input.GetKeyDown(KeyCode.Escape) && condition())
+            {
+                act();
+            }
+            return false;
+        });
+    }
+
+    /// <summary>
+    /// Calls act about once a second with the seconds passed, until it returns true.
+    /// </summary>
+    public void SecondUpdater(Func<float, bool> act)
+    {
+        float passed = 0f;
+        Updater(() =>
+        {
+            passed += Time.deltaTime;
+            if (passed < 1f)
+            {
+                return false;
+            }
+            float dt = passed;
+            passed = 0f;
+            return act(dt);
+        });
+    }
+
     private void Update()
     {
         foreach (Func<bool> act in updaters.ToArray())

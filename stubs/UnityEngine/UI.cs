@@ -16,6 +16,12 @@ namespace UnityEngine
             return true;
         }
     }
+
+    public class Canvas : Behaviour
+    {
+        public bool overrideSorting;
+        public int sortingOrder;
+    }
 }
 
 namespace UnityEngine.EventSystems
@@ -52,6 +58,10 @@ namespace UnityEngine.EventSystems
     public interface IPointerDownHandler : IEventSystemHandler
     {
         void OnPointerDown(PointerEventData eventData);
+    }
+    public interface IPointerClickHandler : IEventSystemHandler
+    {
+        void OnPointerClick(PointerEventData eventData);
     }
 }
 
@@ -109,5 +119,51 @@ namespace UnityEngine.UI
         public int fontSize = 14;
         // One line of fontSize for each line of the text.
         public float preferredHeight => string.IsNullOrEmpty(text) ? 0 : text.Split('\n').Length * fontSize;
+    }
+
+    public class GraphicRaycaster : UIBehaviour { }
+
+    public class Selectable : UIBehaviour { }
+
+    // Show puts a copy of the template beside it, on its own canvas above the others, then the
+    // blocker; Hide closes them.
+    public class Dropdown : Selectable
+    {
+        [SerializeField] RectTransform m_Template;
+        GameObject m_Dropdown, m_Blocker;
+
+        public void Show()
+        {
+            if (m_Dropdown != null) return;
+            Canvas root = null;
+            for (var t = transform; t != null; t = t.parent) root = t.GetComponent<Canvas>() ?? root;
+            if (m_Template.GetComponent<Canvas>() == null)
+            {
+                var c = m_Template.gameObject.AddComponent<Canvas>();
+                c.overrideSorting = true;
+                c.sortingOrder = 30000;
+            }
+            m_Dropdown = CreateDropdownList(m_Template.gameObject);
+            m_Dropdown.transform.SetParent(m_Template.parent, false);
+            m_Dropdown.SetActive(true);
+            m_Blocker = CreateBlocker(root);
+        }
+
+        public void Hide()
+        {
+            if (m_Dropdown != null) DestroyDropdownList(m_Dropdown);
+            if (m_Blocker != null) Destroy(m_Blocker);
+            m_Blocker = null;
+        }
+
+        protected virtual GameObject CreateBlocker(Canvas rootCanvas)
+        {
+            var b = new GameObject("Blocker", typeof(RectTransform));
+            b.transform.SetParent(rootCanvas.transform, false);
+            return b;
+        }
+
+        protected virtual GameObject CreateDropdownList(GameObject template) => Instantiate(template);
+        protected virtual void DestroyDropdownList(GameObject dropdownList) => Destroy(dropdownList);
     }
 }
