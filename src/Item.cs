@@ -3,13 +3,18 @@ using UnityEngine;
 /// <summary>
 /// Something the player takes into his hand: interacting with it while the hand is free takes it.
 /// </summary>
-public class Item : Raycast
+public class Item : Raycast, Shopitem.IPricer
 {
     public int id;
 
     public Vector3 handPos = new Vector3(0.3f, -0.25f, 0.5f);
 
     public Vector3 handrot;
+
+    [SerializeField]
+    private int price;
+
+    public int shopPrice => price;
 
     public int getId => id;
 

@@ -46,6 +46,8 @@ public class ItemHighlight : UnityEngine.MonoBehaviour
             return null;
         }
         var shown = codes.Concat(conditioned.Where(x => x.Item3(pl)).SelectMany(x => x.Item2));
-        return string.Join("\n", shown.Select(x => x.text));
+        string prompt = string.Join("\n", shown.Select(x => x.text));
+        PriceShower price = GetComponent<PriceShower>();
+        return price == null ? prompt : price.Show(prompt, dist);
     }
 }

@@ -20,6 +20,11 @@ public static class Utils
         }
     }
 
+    public static T random<T>(this T[] arr)
+    {
+        return arr[UnityEngine.Random.Range(0, arr.Length)];
+    }
+
     /// <summary>
     /// Runs the action that many frames later.
     /// </summary>

@@ -168,6 +168,24 @@ namespace UnityEngine
             return near > 0 && near <= far ? near : float.PositiveInfinity;
         }
 
+        // At distance 0 only: the colliders overlapping the box, taken as the world box around it.
+        public static RaycastHit[] BoxCastAll(Vector3 center, Vector3 halfExtents, Vector3 direction, Quaternion orientation, float maxDistance) =>
+            Overlap(center, halfExtents, orientation, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal).Select(c => new RaycastHit { collider = c }).ToArray();
+        public static bool CheckBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask, QueryTriggerInteraction q) =>
+            Overlap(center, halfExtents, orientation, layerMask, q).Any();
+
+        static IEnumerable<Collider> Overlap(Vector3 center, Vector3 half, Quaternion rot, int mask, QueryTriggerInteraction q)
+        {
+            Vector3 ext = default;
+            for (int i = 0; i < 3; i++)
+            {
+                Vector3 a = rot * (i == 0 ? Vector3.right : i == 1 ? Vector3.up : Vector3.forward) * half[i];
+                ext += new Vector3(Math.Abs(a.x), Math.Abs(a.y), Math.Abs(a.z));
+            }
+            var box = new Bounds(center, ext * 2);
+            return Colliders(mask, q).Where(c => c.bounds.Intersects(box));
+        }
+
         public static void IgnoreCollision(Collider a, Collider b, bool ignore = true)
         {
             if (ignore) ignored.Add((a, b));
