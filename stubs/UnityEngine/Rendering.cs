@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: meshes, renderers with world bounds, LODGroup, Graphics recording what it
+// Stand-in for the Unity engine: meshes, renderers with world bounds, Graphics recording what it
 // was asked to draw, Camera, Light, audio and Resources.Load. Nothing is drawn or heard.
 using System;
 using System.Collections.Generic;
