@@ -70,6 +70,11 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
 
+    public class LODGroup : Component
+    {
+        public bool enabled { get; set; } = true;
+    }
+
     public static class Graphics
     {
         // Host part: what DrawMeshInstanced was asked to draw this frame.
