@@ -1,15 +1,21 @@
 using System;
 using System.Collections.Generic;
+using Club.Saves;
 using UnityEngine;
 
 /// <summary>
-/// Holds the item prefabs by id and calls the updaters each frame until they return true.
+/// Holds the item prefabs by id and calls the updaters each frame until they return true; loads the
+/// save at its start and writes it when the game quits.
 /// </summary>
 public class GlobalLoader : MonoBehaviour
 {
     public Item[] items;
 
     private List<Func<bool>> updaters = new List<Func<bool>>();
+
+    private Stack<DynamicTransform> dynamics = new Stack<DynamicTransform>();
+
+    public float collectedFuel { get; private set; }
 
     public Item GetItem(int id)
     {
@@ -19,6 +25,33 @@ public class GlobalLoader : MonoBehaviour
     public void Updater(Func<bool> act)
     {
         updaters.Add(act);
+    }
+
+    public DynamicTransform GetDynamicTransform(Vector3 position)
+    {
+        DynamicTransform dyn = dynamics.Count > 0 ? dynamics.Pop() : new DynamicTransform();
+        dyn.position = position;
+        return dyn;
+    }
+
+    public void ReturnDynamicTransform(DynamicTransform dyn)
+    {
+        dynamics.Push(dyn);
+    }
+
+    public void CollectFuel(float litres)
+    {
+        collectedFuel += litres;
+    }
+
+    private void Start()
+    {
+        Save.Load();
+    }
+
+    private void OnApplicationQuit()
+    {
+        Save.Write();
     }
 
     private void Update()

@@ -1,4 +1,5 @@
 public interface IBusy
 {
+    void Busy(ItemBusy flag);
     void Free(ItemBusy flag);
 }

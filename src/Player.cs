@@ -69,6 +69,11 @@ public class Player : MonoBehaviour, IBusy
         return false;
     }
 
+    public void Busy(ItemBusy flag)
+    {
+        busyFlags.Add(flag);
+    }
+
     public void Free(ItemBusy flag)
     {
         busyFlags.Remove(flag);

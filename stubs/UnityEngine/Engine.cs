@@ -2,6 +2,7 @@
 // Input, KeyCode and Application.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 
 namespace UnityEngine
@@ -139,6 +140,12 @@ namespace UnityEngine
             if (down && held.Add(k)) downAt[k] = Time.frameCount + 1;
             if (!down) held.Remove(k);
         }
+    }
+
+    public static class Application
+    {
+        // The player's own folder: persistent/ beside the program, made when first asked for.
+        public static string persistentDataPath => Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "persistent")).FullName;
     }
 
     public enum KeyCode

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: vectors, quaternions (Euler order Z, X, Y), matrices, Mathf,
-// Bounds, Ray, Color, Rect and Random with Unity's conventions.
+// Bounds, Ray, Color, Rect, AnimationCurve and Random with Unity's conventions.
 using System;
 
 namespace UnityEngine
@@ -322,9 +322,23 @@ namespace UnityEngine
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
         public static int RoundToInt(float f) => (int)Math.Round(f);
+        public static int FloorToInt(float f) => (int)Math.Floor(f);
         public static float MoveTowards(float cur, float target, float maxDelta) => Math.Abs(target - cur) <= maxDelta ? target : cur + Sign(target - cur) * maxDelta;
         public static float Sqrt(float f) => MathF.Sqrt(f);
         public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
+    }
+
+    // Only the ease-in-out curve: zero tangents at both keys.
+    public class AnimationCurve
+    {
+        float t0, v0, t1, v1;
+        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
+            new AnimationCurve { t0 = timeStart, v0 = valueStart, t1 = timeEnd, v1 = valueEnd };
+        public float Evaluate(float time)
+        {
+            float t = Mathf.Clamp01((time - t0) / (t1 - t0));
+            return v0 + (v1 - v0) * t * t * (3 - 2 * t);
+        }
     }
 
     public struct Bounds

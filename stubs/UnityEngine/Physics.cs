@@ -168,6 +168,17 @@ namespace UnityEngine
             return near > 0 && near <= far ? near : float.PositiveInfinity;
         }
 
+        public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask)
+        {
+            int n = 0;
+            foreach (var c in Colliders(layerMask, QueryTriggerInteraction.UseGlobal))
+            {
+                Bounds b = c.bounds;
+                if (n < results.Length && (Vector3.Max(b.min, Vector3.Min(b.max, position)) - position).magnitude <= radius) results[n++] = c;
+            }
+            return n;
+        }
+
         public static void IgnoreCollision(Collider a, Collider b, bool ignore = true)
         {
             if (ignore) ignored.Add((a, b));

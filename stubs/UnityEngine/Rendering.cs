@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: meshes, renderers with world bounds, Graphics recording what it
-// was asked to draw, Camera, Light, audio and Resources.Load. Nothing is drawn or heard.
+// was asked to draw, Camera, Light, audio, particles and Resources.Load. Nothing is drawn or heard.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -103,6 +103,13 @@ namespace UnityEngine
         public void Play() => isPlaying = clip != null;
         public void Stop() => isPlaying = false;
         public void PlayOneShot(AudioClip c, float volumeScale = 1f) => shots.Add((c, volumeScale));
+    }
+
+    public class ParticleSystem : Component
+    {
+        public bool isPlaying { get; private set; }
+        public void Play() => isPlaying = true;
+        public void Stop() => isPlaying = false;
     }
 
     public static class Resources

@@ -1,0 +1,5 @@
+public enum CapMode
+{
+    Batch,
+    Separately
+}

@@ -1,0 +1,5 @@
+public enum FillType
+{
+    Fuel,
+    Oil
+}
