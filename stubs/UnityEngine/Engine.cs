@@ -58,13 +58,9 @@ namespace UnityEngine
         static void DestroyGameObject(GameObject go)
         {
             if (go.destroyed) return;
-            var parent = go.transform.parent;
             foreach (var b in go.Behaviours().Where(b => b.isActiveAndEnabled).ToList()) b.Send("OnDisable");
             Erase(go);
-            if (parent != null) go.transform.SetParent(null, false);
-            if (parent != null)
-                foreach (var c in parent.gameObject.components.ToArray())
-                    if (c is MonoBehaviour mb && mb.isActiveAndEnabled) mb.Send("OnTransformChildrenChanged");
+            go.transform.SetParent(null, false);
         }
 
         static void Erase(GameObject go)
