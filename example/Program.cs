@@ -21,6 +21,7 @@ public static class Program
         player.transform.position = new Vector3(0, 1, 0);
         player.AddComponent<CharacterController>();
         player.AddComponent<AudioSource>();
+        player.AddComponent<CarInner>();
         var eye = new GameObject("camera");
         eye.transform.SetParent(player.transform, false);
         eye.transform.localPosition = new Vector3(0, 0.7f, 0);

@@ -62,8 +62,7 @@ public class CarSalon : MonoBehaviour
         projected = Vector3.Project( projected, mainvec);
         if( Vector3.Dot(projected, mainvec) < 0) projected = default;
         float pos = projected.magnitude / mainvec.magnitude;
-        // Pushing past either end ejects the driver through that side's entrance. The right exit
-        // returns at once, while the left one still computes a position.
+        // Pushing past either end ejects the driver through that side's entrance.
         if( shift > 0 && pos > 0.99f)
         {
             self.RejectCar( this, right );
@@ -72,6 +71,7 @@ public class CarSalon : MonoBehaviour
         if( shift < 0 && pos < 0.01f)
         {
             self.RejectCar( this, left );
+            return default;
         }
         pos = Mathf.Clamp( pos + shift * Time.deltaTime, inrange, outrange);
         float height = inout.Evaluate(pos);

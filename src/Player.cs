@@ -6,13 +6,17 @@ using UnityEngine;
 /// The player: each frame he casts his camera's ray, interacts with the Raycast it meets, and holds
 /// one item in his hand, whose CommandReceivers he drives.
 /// </summary>
-public class Player : MonoBehaviour, IBusy
+public class Player : MonoBehaviour, IBusy, ICarDriver
 {
     public Camera cam;
 
     public CharacterController controller;
 
     public float castDistance = 3f;
+
+    public float speed = 2f;
+
+    private CarSalon seat;
 
     private AudioSource source;
 
@@ -33,6 +37,7 @@ public class Player : MonoBehaviour, IBusy
         cam = GetComponentInChildren<Camera>();
         controller = GetComponent<CharacterController>();
         source = GetComponent<AudioSource>();
+        GetComponent<CarInner>().Init(this);
     }
 
     public void PlaySound(AudioClip clip, float volume)
@@ -79,8 +84,53 @@ public class Player : MonoBehaviour, IBusy
         busyFlags.Remove(flag);
     }
 
+    /// <summary>
+    /// His walking velocity in world space, from the movement keys, turned with the camera's yaw.
+    /// </summary>
+    public Vector3 wDirection => Quaternion.Euler(0f, cam.transform.eulerAngles.y, 0f) * new Vector3(Key(Controls.Right) - Key(Controls.Left), 0f, Key(Controls.Forward) - Key(Controls.Back)).normalized * speed;
+
+    private static float Key(KeyCode code) => Input.GetKey(code) ? 1f : 0f;
+
+    public void EnterCar(CarSalon salon, CarEntrance entrance)
+    {
+        if (salon.EnterSeat(this))
+        {
+            seat = salon;
+            controller.enabled = false;
+        }
+    }
+
+    public void RejectCar(CarSalon salon, CarEntrance entrance)
+    {
+        if (salon.RejectSeat(this))
+        {
+            seat = null;
+            controller.enabled = true;
+            transform.position = salon.GetPosition(controller.height, controller.center, entrance.exitPoint.position);
+        }
+    }
+
+    /// <summary>
+    /// Standing he walks with his controller; seated, the salon gives his place on its seat row,
+    /// unless it put him out.
+    /// </summary>
+    private void Walk()
+    {
+        if (seat == null)
+        {
+            controller.Move(wDirection * Time.deltaTime);
+            return;
+        }
+        Vector3 place = seat.Move(this, transform.position, wDirection);
+        if (seat != null)
+        {
+            transform.position = seat.transform.TransformPoint(place);
+        }
+    }
+
     private void Update()
     {
+        Walk();
         Raycast target = null;
         if (PushCast(out RaycastHit hit, castDistance))
         {

@@ -65,6 +65,7 @@ public abstract class Scene : IDisposable
         var go = Make("player", position);
         go.AddComponent<CharacterController>();
         go.AddComponent<AudioSource>();
+        go.AddComponent<CarInner>();
         Make("camera", position + Vector3.up * 0.7f, go.transform).AddComponent<Camera>();
         return go.AddComponent<Player>();
     }
