@@ -14,13 +14,14 @@ namespace UnityEngine
         internal static List<Coroutine> coroutines = new List<Coroutine>();
 
         // One frame: Start for the behaviours that have not started, then FixedUpdate, Update and
-        // the coroutines, then the destroys of the frame.
+        // the coroutines begun before this frame, then the destroys of the frame.
         public static void Frame()
         {
             Time.frameCount++;
             Time.time += Time.deltaTime;
             Graphics.calls.Clear();
             var live = objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<MonoBehaviour>().ToList();
+            var running = coroutines.ToArray();
             foreach (var b in live)
                 if (!b.started && b.isActiveAndEnabled)
                 {
@@ -30,7 +31,7 @@ namespace UnityEngine
             foreach (var message in new[] { "FixedUpdate", "Update" })
                 foreach (var b in live)
                     if (b.started && b.isActiveAndEnabled) b.Send(message);
-            foreach (var c in coroutines.ToArray())
+            foreach (var c in running)
             {
                 if (c.owner.destroyed || !c.owner.gameObject.activeInHierarchy) c.done = true;
                 c.Step();
