@@ -26,6 +26,27 @@ public static class Utils
     }
 
     /// <summary>
+    /// n different elements of the source, picked at random.
+    /// </summary>
+    public static List<T> SelectRandom<T>(this IEnumerable<T> src, int n)
+    {
+        var pool = new List<T>(src);
+        var res = new List<T>();
+        for (int i = 0; i < n; i++)
+        {
+            int k = UnityEngine.Random.Range(0, pool.Count);
+            res.Add(pool[k]);
+            pool.RemoveAt(k);
+        }
+        return res;
+    }
+
+    public static int tint(this Enum e)
+    {
+        return Convert.ToInt32(e);
+    }
+
+    /// <summary>
     /// Runs the action that many frames later.
     /// </summary>
     public static void LateStart(int frames, Action act)

@@ -52,6 +52,7 @@ namespace UnityEngine
                 destroyQueue.RemoveAt(0);
                 if (o is GameObject go) DestroyGameObject(go);
                 else if (o is Component c && !c.destroyed) DestroyComponent(c);
+                else o.destroyed = true;
             }
         }
 
@@ -146,6 +147,12 @@ namespace UnityEngine
     {
         // The player's own folder: persistent/ beside the program, made when first asked for.
         public static string persistentDataPath => Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "persistent")).FullName;
+    }
+
+    public static class Screen
+    {
+        public static int width => 1920;
+        public static int height => 1080;
     }
 
     public enum KeyCode

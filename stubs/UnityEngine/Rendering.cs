@@ -22,6 +22,12 @@ namespace UnityEngine
 
     public class Texture2D : Texture { }
 
+    public class Sprite : Object
+    {
+        public Texture texture;
+        public Vector4 border;
+    }
+
     public class TextAsset : Object
     {
         public string text { get; internal set; }

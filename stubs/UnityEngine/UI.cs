@@ -17,6 +17,13 @@ namespace UnityEngine
         }
     }
 
+    public struct UIVertex
+    {
+        public Vector3 position;
+        public Color color;
+        public Vector2 uv0;
+    }
+
     public class Canvas : Behaviour
     {
         public bool overrideSorting;
@@ -47,6 +54,8 @@ namespace UnityEngine.EventSystems
         public enum InputButton { Left, Right, Middle }
         public InputButton button;
         public Vector2 position;
+        public Vector2 delta;
+        public Vector2 scrollDelta;
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
     }
 
@@ -54,6 +63,10 @@ namespace UnityEngine.EventSystems
     public interface IDragHandler : IEventSystemHandler
     {
         void OnDrag(PointerEventData eventData);
+    }
+    public interface IScrollHandler : IEventSystemHandler
+    {
+        void OnScroll(PointerEventData eventData);
     }
     public interface IPointerDownHandler : IEventSystemHandler
     {
@@ -104,9 +117,35 @@ namespace UnityEngine.UI
     {
         public Color color = Color.white;
         public RectTransform rectTransform => (RectTransform)transform;
+        public virtual Texture mainTexture => null;
+        [NonSerialized] bool dirty;
+        [NonSerialized] readonly VertexHelper vh = new VertexHelper();
+
+        // Host part: the vertices, rebuilt through OnPopulateMesh when they are dirty.
+        public List<UIVertex> vertices
+        {
+            get
+            {
+                if (dirty) OnPopulateMesh(vh);
+                dirty = false;
+                return vh.verts;
+            }
+        }
+
+        public virtual void SetVerticesDirty() => dirty = true;
+        public virtual void SetMaterialDirty() { }
+        protected virtual void OnPopulateMesh(VertexHelper vh) { }
     }
 
     public class MaskableGraphic : Graphic { }
+
+    public class VertexHelper
+    {
+        internal readonly List<UIVertex> verts = new List<UIVertex>();
+        public void Clear() => verts.Clear();
+        public void AddVert(UIVertex v) => verts.Add(v);
+        public void AddTriangle(int idx0, int idx1, int idx2) { }
+    }
 
     public class Image : MaskableGraphic
     {

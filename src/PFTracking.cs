@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The app's page of deliveries.
+/// </summary>
+public class PFTracking : MonoBehaviour
+{
+}

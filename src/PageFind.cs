@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The app's search page.
+/// </summary>
+public class PageFind : MonoBehaviour
+{
+}
