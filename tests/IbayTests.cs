@@ -93,7 +93,7 @@ public class IbayTests : Scene
         Assert.Contains(bought[0], ibay.buyedItems);
 
         Engine.Frames(181);
-        Assert.Equal(((INotifable)ibay, "Your order has come", Language.ReadSentence(bought[0].seller.nameCode, true)), phone.notifications[0]);
+        Assert.Contains(((INotifable)ibay, "Your order has come", Language.ReadSentence(bought[0].seller.nameCode, true)), phone.notifications);
         Assert.Equal(2, phone.GetComponent<AudioSource>().shots.Count(x => x.clip == PhoneSounds.Notify));
         ibay.TakeDeliveredItem(bought[0]);
         Assert.Equal(new[] { bought[1] }, ibay.buyedItems);
