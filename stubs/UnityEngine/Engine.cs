@@ -121,7 +121,6 @@ namespace UnityEngine
         public static int frameCount { get; internal set; }
         public static float deltaTime => 0.02f;
         public static float fixedDeltaTime => 0.02f;
-        public static float smoothDeltaTime => 0.02f;
     }
 
     public static class Input

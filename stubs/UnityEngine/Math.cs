@@ -68,7 +68,6 @@ namespace UnityEngine
         public float sqrMagnitude => x * x + y * y + z * z;
         public float magnitude => MathF.Sqrt(sqrMagnitude);
         public Vector3 normalized => magnitude > 1e-5f ? this / magnitude : zero;
-        public void Normalize() => this = normalized;
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
@@ -93,16 +92,6 @@ namespace UnityEngine
         }
         public static Vector3 ProjectOnPlane(Vector3 v, Vector3 n) => v - Project(v, n);
         public static Vector3 ClampMagnitude(Vector3 v, float max) => v.magnitude > max ? v.normalized * max : v;
-        public static float Angle(Vector3 a, Vector3 b)
-        {
-            float d = a.magnitude * b.magnitude;
-            return d < 1e-15f ? 0 : MathF.Acos(Mathf.Clamp(Dot(a, b) / d, -1, 1)) * Mathf.Rad2Deg;
-        }
-        public static Vector3 MoveTowards(Vector3 a, Vector3 b, float maxDelta)
-        {
-            Vector3 d = b - a;
-            return d.magnitude <= maxDelta || d.magnitude == 0 ? b : a + d / d.magnitude * maxDelta;
-        }
         public bool Equals(Vector3 o) => x == o.x && y == o.y && z == o.z;
         public override bool Equals(object o) => o is Vector3 v && Equals(v);
         public override int GetHashCode() => HashCode.Combine(x, y, z);
@@ -288,12 +277,6 @@ namespace UnityEngine
                     for (int k = 0; k < 4; k++) r[i, j] += a[i, k] * b[k, j];
             return r;
         }
-        public Vector3 MultiplyPoint3x4(Vector3 p)
-        {
-            var r = new Vector3();
-            for (int i = 0; i < 3; i++) r[i] = this[i, 0] * p.x + this[i, 1] * p.y + this[i, 2] * p.z + this[i, 3];
-            return r;
-        }
         public Vector3 GetPosition() => new Vector3(this[0, 3], this[1, 3], this[2, 3]);
     }
 
@@ -324,8 +307,6 @@ namespace UnityEngine
         public static int RoundToInt(float f) => (int)Math.Round(f);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
         public static float MoveTowards(float cur, float target, float maxDelta) => Math.Abs(target - cur) <= maxDelta ? target : cur + Sign(target - cur) * maxDelta;
-        public static float Sqrt(float f) => MathF.Sqrt(f);
-        public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
     }
 
     // Only the ease-in-out curve: zero tangents at both keys.
@@ -357,7 +338,6 @@ namespace UnityEngine
         }
         public Vector3 min => center - extents;
         public Vector3 max => center + extents;
-        public bool Contains(Vector3 p) => p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
         public bool Intersects(Bounds b) => min.x <= b.max.x && max.x >= b.min.x && min.y <= b.max.y && max.y >= b.min.y && min.z <= b.max.z && max.z >= b.min.z;
         public void Encapsulate(Vector3 p)
         {
@@ -382,7 +362,6 @@ namespace UnityEngine
             get => m_Direction;
             set => m_Direction = value.normalized;
         }
-        public Vector3 GetPoint(float d) => origin + m_Direction * d;
     }
 
     public struct Color
@@ -396,7 +375,6 @@ namespace UnityEngine
             this.a = a;
         }
         public static Color white => new Color(1, 1, 1);
-        public static Color black => new Color(0, 0, 0);
         public static Color blue => new Color(0, 0, 1);
         public static Color clear => new Color(0, 0, 0, 0);
         public static bool operator ==(Color x, Color y) => Math.Abs(x.r - y.r) < 1e-5f && Math.Abs(x.g - y.g) < 1e-5f && Math.Abs(x.b - y.b) < 1e-5f && Math.Abs(x.a - y.a) < 1e-5f;
@@ -416,7 +394,6 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
-        public bool Contains(Vector2 p) => p.x >= x && p.x < x + width && p.y >= y && p.y < y + height;
     }
 
     public static class Random
@@ -424,6 +401,5 @@ namespace UnityEngine
         static System.Random rng = new System.Random();
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
         public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
-        public static float value => (float)rng.NextDouble();
     }
 }

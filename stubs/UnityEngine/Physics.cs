@@ -80,7 +80,6 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 velocity;
-        public Vector3 angularVelocity;
         public float mass = 1f;
         public bool useGravity = true;
         public bool isKinematic;
@@ -117,7 +116,6 @@ namespace UnityEngine
         public float distance;
         public Collider collider;
         public Transform transform => collider == null ? null : collider.attachedRigidbody != null ? collider.attachedRigidbody.transform : collider.transform;
-        public Rigidbody rigidbody => collider == null ? null : collider.attachedRigidbody;
     }
 
     public static class Physics
@@ -222,7 +220,7 @@ namespace UnityEngine
 
     public struct JointLimits
     {
-        public float min, max, bounciness;
+        public float min, max;
     }
 
     public class HingeJoint : Joint
@@ -235,12 +233,12 @@ namespace UnityEngine
 
     public struct SoftJointLimit
     {
-        public float limit, bounciness, contactDistance;
+        public float limit;
     }
 
     public struct JointDrive
     {
-        public float positionSpring, positionDamper, maximumForce;
+        public float positionSpring, positionDamper;
     }
 
     public class ConfigurableJoint : Joint

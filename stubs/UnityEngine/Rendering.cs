@@ -20,8 +20,6 @@ namespace UnityEngine
         public int height = 1;
     }
 
-    public class Texture2D : Texture { }
-
     public class Sprite : Object
     {
         public Texture texture;
@@ -89,10 +87,7 @@ namespace UnityEngine
         public static void DrawMeshInstanced(Mesh mesh, int submeshIndex, Material material, Matrix4x4[] matrices) => calls.Add((mesh, submeshIndex, material, matrices));
     }
 
-    public class Camera : Behaviour
-    {
-        public static Camera main => FindObjectOfType<Camera>();
-    }
+    public class Camera : Behaviour { }
 
     public class Light : Behaviour { }
 

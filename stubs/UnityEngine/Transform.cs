@@ -20,7 +20,6 @@ namespace UnityEngine
         }
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-        public Transform root => m_Parent == null ? this : m_Parent.root;
         public bool IsChildOf(Transform p) => this == p || (m_Parent != null && m_Parent.IsChildOf(p));
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
@@ -105,22 +104,15 @@ namespace UnityEngine
         public Vector3 TransformVector(Vector3 v) => rotation * Vector3.Scale(lossyScale, v);
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
         public Vector3 InverseTransformPoint(Vector3 p) => Div(Quaternion.Inverse(rotation) * (p - position), lossyScale);
-        public Vector3 InverseTransformVector(Vector3 v) => Div(Quaternion.Inverse(rotation) * v, lossyScale);
         public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         static Vector3 Div(Vector3 a, Vector3 b) => new Vector3(a.x / b.x, a.y / b.y, a.z / b.z);
 
         public void Rotate(Vector3 axis, float angle) => localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
-        public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
     }
 
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta = new Vector2(100, 100);
-        public Vector2 anchoredPosition
-        {
-            get => localPosition;
-            set => localPosition = new Vector3(value.x, value.y, localPosition.z);
-        }
         public Rect rect => new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y);
     }
 }

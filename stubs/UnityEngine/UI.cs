@@ -89,8 +89,6 @@ namespace UnityEngine.Events
         [NonSerialized] List<UnityAction> calls;
         List<UnityAction> Calls => calls ??= new List<UnityAction>();
         public void AddListener(UnityAction call) => Calls.Add(call);
-        public void RemoveListener(UnityAction call) => Calls.Remove(call);
-        public void RemoveAllListeners() => Calls.Clear();
         public void Invoke()
         {
             foreach (var c in Calls.ToArray()) c();
@@ -103,7 +101,6 @@ namespace UnityEngine.Events
         [NonSerialized] List<UnityAction<T0>> calls;
         List<UnityAction<T0>> Calls => calls ??= new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => Calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Calls.Remove(call);
         public void Invoke(T0 arg)
         {
             foreach (var c in Calls.ToArray()) c(arg);
