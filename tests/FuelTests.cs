@@ -140,7 +140,7 @@ public class FuelTests : Scene
         Assert.False(pistol.attached);
         fl.Close(false);
         Frames(1);
-        Assert.True(pistol.attached && pistol.currFill == fl);
+        Assert.True(pistol.attached && ReferenceEquals(pistol.currFill, fl));
         Engine.Frames(0.4f);
         Assert.True(!fl.Request() && source.shots[3].volume == 0.7f);
         Assert.Equal(0.09f, Sing<GlobalLoader>.get.collectedFuel, 4);
