@@ -122,7 +122,7 @@ namespace UnityEngine
             if (t.IsArray) return Serializable(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
             if (typeof(Delegate).IsAssignableFrom(t) || t.IsInterface || t.Assembly == typeof(object).Assembly) return false;
-            return (t.Attributes & TypeAttributes.Serializable) != 0 || (t.IsValueType && t.Assembly == typeof(Object).Assembly);
+            return t.IsDefined(typeof(SerializableAttribute), false) || (t.IsValueType && t.Assembly == typeof(Object).Assembly);
         }
 
         static IEnumerable<FieldInfo> Fields(Type t)
