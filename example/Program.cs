@@ -63,19 +63,18 @@ public static class Program
                     if (target != null) eye.transform.rotation = Quaternion.LookRotation(target.transform.position - eye.transform.position);
                     Engine.Frame();
                     break;
-                case "press":
-                    Input.SetKey(Enum.Parse<KeyCode>(arg, true), true);
+                case "press" when Enum.TryParse(arg, true, out KeyCode pressed):
+                    Input.SetKey(pressed, true);
                     Engine.Frame();
-                    Input.SetKey(Enum.Parse<KeyCode>(arg, true), false);
-                    Engine.Frame();
-                    break;
-                case "hold":
-                case "release":
-                    Input.SetKey(Enum.Parse<KeyCode>(arg, true), words[0] == "hold");
+                    Input.SetKey(pressed, false);
                     Engine.Frame();
                     break;
-                case "wait":
-                    Engine.Frames(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
+                case "hold" or "release" when Enum.TryParse(arg, true, out KeyCode key):
+                    Input.SetKey(key, words[0] == "hold");
+                    Engine.Frame();
+                    break;
+                case "wait" when float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float seconds):
+                    Engine.Frames(seconds);
                     break;
                 default:
                     Console.WriteLine("? look NAME | press KEY | hold KEY | release KEY | wait SECONDS");

@@ -3,7 +3,8 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// The pump: while its nozzle is on an inlet it pumps fuel into it at its rate until it is full.
+/// The pump: while its nozzle is on an inlet it pumps fuel into it at its rate until it is full;
+/// when the nozzle leaves, the inlet is ended.
 /// </summary>
 public class GasStation : MonoBehaviour
 {
@@ -27,6 +28,7 @@ public class GasStation : MonoBehaviour
     public void EndFill()
     {
         corut.Reset();
+        pistol.currFill?.End();
     }
 
     IEnumerator pump(Func<float, bool> fill)

@@ -1,12 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 
 /// <summary>
 /// The prompt of what the player looks at: the sentences of its codes, and of the conditioned
 /// codes whose condition holds, while he is within distance.
 /// </summary>
-public class ItemHighlight : UnityEngine.MonoBehaviour
+public class ItemHighlight : MonoBehaviour
 {
     public bool outlined = true;
 

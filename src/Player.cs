@@ -22,6 +22,8 @@ public class Player : MonoBehaviour, IBusy, ICarDriver
 
     private Item current;
 
+    private CommandReceiver[] receivers;
+
     private Raycast looked;
 
     private float lookedDist;
@@ -132,9 +134,11 @@ public class Player : MonoBehaviour, IBusy, ICarDriver
     {
         Walk();
         Raycast target = null;
+        ItemHighlight highlight = null;
         if (PushCast(out RaycastHit hit, castDistance))
         {
             target = hit.collider.GetComponentInParent<Raycast>();
+            highlight = hit.collider.GetComponentInParent<ItemHighlight>();
         }
         if (looked != null && looked != target)
         {
@@ -142,11 +146,9 @@ public class Player : MonoBehaviour, IBusy, ICarDriver
         }
         looked = target;
         lookedDist = hit.distance;
-        prompt = null;
+        prompt = highlight == null ? null : highlight.GetPrompt(hit.distance, this);
         if (target != null)
         {
-            ItemHighlight highlight = target.GetComponent<ItemHighlight>();
-            prompt = highlight == null ? null : highlight.GetPrompt(hit.distance, this);
             target.DuringCast(hit.distance);
             if (Input.GetKeyDown(Controls.Interact))
             {
@@ -155,11 +157,11 @@ public class Player : MonoBehaviour, IBusy, ICarDriver
         }
         else if (current != null && Input.GetKeyDown(Controls.Interact))
         {
-            PutDown();
+            PutDown(hit.collider == null ? 1f : Mathf.Min(1f, hit.distance));
         }
         if (current != null)
         {
-            foreach (CommandReceiver receiver in current.GetComponentsInChildren<CommandReceiver>())
+            foreach (CommandReceiver receiver in receivers)
             {
                 receiver.OnUpdate();
                 foreach (KeyCode code in receiver.kcodes)
@@ -182,6 +184,7 @@ public class Player : MonoBehaviour, IBusy, ICarDriver
         {
             return;
         }
+        receivers = item.GetComponentsInChildren<CommandReceiver>();
         SendTag(item, "attach");
         SendTag(item, "transport");
         current = item;
@@ -192,7 +195,10 @@ public class Player : MonoBehaviour, IBusy, ICarDriver
         item.transform.localRotation = Quaternion.Euler(item.handrot);
     }
 
-    private void PutDown()
+    /// <summary>
+    /// Puts the item down along the camera's ray, no farther than what the ray meets.
+    /// </summary>
+    private void PutDown(float distance)
     {
         if (busyFlags.Count > 0)
         {
@@ -201,12 +207,12 @@ public class Player : MonoBehaviour, IBusy, ICarDriver
         Item item = current;
         current = null;
         item.transform.SetParent(null);
-        item.transform.position = GetCameraFocusPosition(1f);
+        item.transform.position = GetCameraFocusPosition(distance);
         item.transform.rotation = Quaternion.Euler(0f, cam.transform.eulerAngles.y, 0f);
         item.Unfreeze();
         item.busy = false;
-        SendTag(item, "unattach");
         SendTag(item, "detransport");
+        SendTag(item, "unattach");
     }
 
     private void SendTag(Item item, string tag)

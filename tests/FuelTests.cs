@@ -48,6 +48,7 @@ public class FuelTests : Scene
         Look(pl, can.transform.position);
         Press(Controls.Interact);
         Look(pl, fl.transform.position);
+        Assert.Equal("[MouseHit] pour", pl.prompt);
         new Fillable.CarSaveData(fl).SetLitres(3.5f);
         Input.SetKey(Controls.MouseHit, true);
         Frames(40);
@@ -140,7 +141,7 @@ public class FuelTests : Scene
         Assert.False(pistol.attached);
         fl.Close(false);
         Frames(1);
-        Assert.True(pistol.attached && ReferenceEquals(pistol.currFill, fl));
+        Assert.True(pistol.attached && ReferenceEquals(pistol.currFill, fl) && !fl.cap_obj.enabled);
         Engine.Frames(0.4f);
         Assert.True(!fl.Request() && source.shots[3].volume == 0.7f);
         Assert.Equal(0.09f, Sing<GlobalLoader>.get.collectedFuel, 4);
@@ -148,6 +149,7 @@ public class FuelTests : Scene
         fl.Close(true);
         Frames(1);
         Assert.False(pistol.attached);
+        Assert.True(fl.cap_obj.enabled);
 
         lod.Show(false);
         lod.Show(true);

@@ -39,7 +39,7 @@ public class InteractionTests : Scene
         Assert.Null(cup.transform.parent);
         Near(pl.GetCameraFocusPosition(1f), cup.transform.position);
         Assert.False(rb.isKinematic || item.busy);
-        Assert.Equal(new[] { "attach", "transport", "Mouse0", "unattach", "detransport" }, recorder.got);
+        Assert.Equal(new[] { "attach", "transport", "Mouse0", "detransport", "unattach" }, recorder.got);
     }
 
     [Fact]

@@ -178,6 +178,8 @@ public class ShopTests : Scene
         var basket = MakeBasket(at);
         Item small = Loose("small", 0.2f, at), big = Loose("big", 0.35f, at), busy = Loose("busy", 0.2f, at);
         busy.busy = true;
+        Make("lods").AddComponent<CellLODManager>();
+        var lod = small.gameObject.AddComponent<CellLOD>();
         Pick(basket);
         Assert.Same(basket.rootT, small.transform.parent);
         Assert.True(Frozen("small"));
@@ -186,5 +188,6 @@ public class ShopTests : Scene
         Press(Controls.Interact);
         Assert.Null(small.transform.parent);
         Assert.False(Frozen("small"));
+        Assert.True(lod.enabled);
     }
 }
