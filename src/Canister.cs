@@ -193,8 +193,9 @@ public class Canister : CommandReceiver, ISaveable
         DataShower dataShower = Sing<DataShower>.get;
         PoilDescriptor label = dataShower.ShowLabel<PoilDescriptor>( this );
         // Each frame offers deltaTime * fillSpeed litres; at 0.25 L/s a 60 fps frame offers about
-        // 0.004 L. The loop ends once the canister is empty or the target refuses.
-        while(Fill( Time.deltaTime * fillSpeed, func, false ))
+        // 0.004 L. The loop ends once the canister is empty or the target refuses, and pours nothing
+        // after an interrupted tilt.
+        while(!interrupted && Fill( Time.deltaTime * fillSpeed, func, false ))
         {
             if(!Input.GetKey(Controls.MouseHit))
             {

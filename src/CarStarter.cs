@@ -89,7 +89,7 @@ public class CarStarter : Raycast, ScrCarController.CarSubscriber
         {
             timer += Time.deltaTime;
             float delta = timer / turnspeed;
-            transform.localRotation = Quaternion.Lerp(strt, endrt, delta);
+            transform.localRotation = startrot * Quaternion.Lerp(strt, endrt, delta);
             yield return null;
         }
         rotcorut.EndCoroutine();

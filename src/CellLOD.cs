@@ -12,7 +12,7 @@ public class CellLOD : CommandReceiver
     public event Action<bool> onShow = (bool a)=>{};
     [SerializeField]
     bool hdGmobj;
-    PropertyInfo[] myProps;
+    PropertyInfo[] myProps = new PropertyInfo[0];
     static Dictionary<Type, PropertyInfo> cachedProps = new Dictionary<Type, PropertyInfo>();
     CellLODManager manager;
     public CellLODManager.Cell mycell;

@@ -106,11 +106,11 @@ public class DynamicDoor : Door
         {
             int ind = 0;
 
-            // Picks the last axis component above 0.1 as the hinge axis; with axis (0,1,0) ind is
-            // 1 and the Y euler angle is read.
+            // Picks the last axis component larger than 0.1 either way as the hinge axis; with axis
+            // (0,1,0) or (0,-1,0) ind is 1 and the Y euler angle is read.
             for (int i = 0; i < 3; i++)
             {
-                if (axis[i] > 0.1f) ind = i;
+                if (Mathf.Abs(axis[i]) > 0.1f) ind = i;
             }
             // Sign of the opening angle relative to the start rotation; the push goes the opposite
             // way, flipped again by invertClose.

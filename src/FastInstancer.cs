@@ -28,7 +28,11 @@ public class FastInstancer:MonoBehaviour {
         });
     }
     void Update() {
-        // Only submesh 0 of each mesh is drawn.
-        Utils.Modify(filters,x=>Graphics.DrawMeshInstanced(x,0,objs[x].Item1,objs[x].Item2.ToArray()));
+        // Only submesh 0 of each mesh is drawn, at most 1023 instances a call.
+        Utils.Modify(filters,x=>{
+            for (int i=0;i<objs[x].Item2.Count;i+=1023) {
+                Graphics.DrawMeshInstanced(x,0,objs[x].Item1,objs[x].Item2.GetRange(i,Mathf.Min(1023,objs[x].Item2.Count-i)).ToArray());
+            }
+        });
     }
 }

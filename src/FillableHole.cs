@@ -111,8 +111,9 @@ public class Fillable:MonoBehaviour,IFillable {
             return false;
         }
         else {
+            float before=litres;
             litres=Mathf.Clamp(litres+value,0f,maxCapacity);
-            if (filltyp==FillType.Fuel) Sing<GlobalLoader>.get.CollectFuel(value);
+            if (filltyp==FillType.Fuel) Sing<GlobalLoader>.get.CollectFuel(litres-before);
             return true;
         }
     }

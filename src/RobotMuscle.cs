@@ -110,23 +110,31 @@ public class RobotMuscle : MonoBehaviour
 			// gives 700.
 			float num2 = 1400f * (1f - num / heightdistance);
 			// Damping term from how fast the gap shrank since the last step; it is positive while
-			// compressing.
-			float num3 = 200f * ((right_leg.lastlen - num) / Time.fixedDeltaTime);
+			// compressing, and none on the first step of a contact, when there is no last gap.
+			float num3 = right_leg.lastlen > 0f ? 200f * ((right_leg.lastlen - num) / Time.fixedDeltaTime) : 0f;
 			right_leg.lastlen = num;
 			right_leg.hitpoint = hitInfo.point;
 			IKBody.CalculatePoses(rightik, hitInfo.point, pointer, r_strot);
 			rigid.AddForceAtPosition(right_leg.forcevector * (num2 + num3), hitInfo.point);
 		}
+		else
+		{
+			right_leg.lastlen = 0f;
+		}
 		if (Physics.Raycast(left_leg.touchpoint.position, left_leg.vector, out hitInfo, maxdistance, -16389))
 		{
 			float num4 = Mathf.Abs((hitInfo.point - left_leg.touchpoint.position).y);
 			float num5 = 1400f * (1f - num4 / heightdistance);
-			float num6 = 200f * ((left_leg.lastlen - num4) / Time.fixedDeltaTime);
+			float num6 = left_leg.lastlen > 0f ? 200f * ((left_leg.lastlen - num4) / Time.fixedDeltaTime) : 0f;
 			float num7 = num5 + num6;
 			left_leg.lastlen = num4;
 			left_leg.hitpoint = hitInfo.point;
 			IKBody.CalculatePoses(leftik, hitInfo.point, pointer, l_strot);
 			rigid.AddForceAtPosition(left_leg.forcevector * num7, hitInfo.point);
+		}
+		else
+		{
+			left_leg.lastlen = 0f;
 		}
 	}
 }

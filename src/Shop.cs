@@ -171,12 +171,15 @@ public class Shop : MonoBehaviour
 		this.currentPacker = default(BinPacking);
 		currentPacker.Start(spawnPlace.position, 0.45f, packSize, remainers.ToArray());
 		currentPacker.PackItems(out var l2, out var leftover);
-		// Leftovers are packed again each frame until everything is placed; each pass sets them at
-		// the same spawn place.
-		for (int j = 0; l2.Count > 0; j++)
+		// Leftovers are packed again each frame, each pass on top of what is placed already, until
+		// everything is placed or a pass places nothing.
+		for (int j = 0, n = remainers.Count; l2.Count > 0 && l2.Count < n; j++)
 		{
 			yield return null;
-			currentPacker.Start(spawnPlace.position, 0.45f, packSize, l2.ToArray());
+			n = l2.Count;
+			Vector3 pos = spawnPlace.position;
+			pos.y = remainers.Except(l2).Max((MeshRenderer x) => x.bounds.max.y);
+			currentPacker.Start(pos, 0.45f, packSize, l2.ToArray());
 			currentPacker.PackItems(out l2, out leftover);
 		}
 		Utils.Modify(newItems, delegate(Item x)
@@ -199,9 +202,7 @@ public class Shop : MonoBehaviour
 			Item item = Object.Instantiate(((Component)toBoxItem.id).gameObject).GetComponent<Item>();
 			newItems.Add(item);
 			item.Freeze();
-			// Reads the MeshRenderer on the item root only, while the place variant also searches
-			// children.
-			remainers.Add(((Component)item).GetComponent<MeshRenderer>());
+			remainers.Add(((Component)item).GetComponentInChildren<MeshRenderer>(true));
 			boxItems.Remove(toBoxItem);
 			Object.Destroy(toBoxItem.gameObject);
 			i--;
@@ -210,9 +211,11 @@ public class Shop : MonoBehaviour
 		currentPacker.Start(basket.itemSpawner.transform.position, basketHeight, basket.area, remainers.ToArray());
 		currentPacker.PackItems(out var l2, out var leftover);
 		basket.transform.eulerAngles = basketRot;
-		for (int j = 0; l2.Count > 0; j++)
+		// Overflow baskets follow until everything is placed or a basket takes nothing.
+		for (int j = 0, n = remainers.Count; l2.Count > 0 && l2.Count < n; j++)
 		{
 			yield return null;
+			n = l2.Count;
 			// Each overflow basket is shifted by offset times its index, e.g. the second one at
 			// one offset.
 			basket = Object.Instantiate(this.basket, basketSpawner.transform.position + offset * (j + 1), Quaternion.identity).GetComponentInChildren<Basket>();

@@ -12,6 +12,8 @@ public class SingleCoroutine
 
 	private System.Action endact;
 
+	private bool ended;
+
 	public bool started => (object)corut != null;
 
 	public SingleCoroutine(MonoBehaviour beh)
@@ -22,15 +24,21 @@ public class SingleCoroutine
 	public void StartCoroutine(IEnumerator cor)
 	{
 		Reset();
-		corut = beh.StartCoroutine(cor);
+		ended = false;
+		Coroutine c = beh.StartCoroutine(cor);
+		// A coroutine that ended before its first yield is not kept as running.
+		if (!ended) corut = c;
 	}
 
 	public void StartCoroutine(IEnumerator cor, System.Action resetAct)
 	{
 		Reset();
-		corut = beh.StartCoroutine(cor);
-		// The end action is stored after Reset, so it belongs only to the new coroutine.
+		// The end action is stored after Reset, so it belongs only to the new coroutine, and before
+		// the start, so a coroutine that ends before its first yield still runs it.
 		endact = resetAct;
+		ended = false;
+		Coroutine c = beh.StartCoroutine(cor);
+		if (!ended) corut = c;
 	}
 
 	/// <summary>
@@ -40,6 +48,7 @@ public class SingleCoroutine
 	public void EndCoroutine()
 	{
 		corut = null;
+		ended = true;
 		if (endact != null)
 		{
 			endact();

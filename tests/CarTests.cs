@@ -20,7 +20,9 @@ public class CarTests : Scene
         var k = Make("key", new Vector3(0, 0.7f, 1.5f), go.transform);
         k.AddComponent<BoxCollider>().size = Vector3.one * 0.1f;
         k.AddComponent<AudioSource>();
+        k.transform.localRotation = Quaternion.Euler(0, 0, 90);
         key = k.AddComponent<CarStarter>();
+        (key.withrotation, key.rot) = (true, new Vector3(30, 0, 0));
         key.FlushProcess = new AudioClip { length = 0.1f };
         (key.succcesFlush, key.endFlush) = (new AudioClip(), new AudioClip());
         go.SetActive(true);
@@ -63,6 +65,8 @@ public class CarTests : Scene
         Press(Controls.Interact);
         Assert.True(!car.isWorking && source.shots[^1] == (key.endFlush, 0.4f));
         Assert.Equal("[Interact] start the engine", pl.prompt);
+        Engine.Frames(0.3f);
+        Assert.Equal(0f, Quaternion.Angle(Quaternion.Euler(0, 0, 90), key.transform.localRotation), 1);
     }
 
     [Fact]

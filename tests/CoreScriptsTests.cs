@@ -45,6 +45,14 @@ public class CoreScriptsTests : Scene
         Assert.Equal(3, steps);
         Assert.Equal(1, second);
         Assert.False(single.started);
+        IEnumerator AtOnce()
+        {
+            single.EndCoroutine();
+            yield break;
+        }
+        single.StartCoroutine(AtOnce(), () => second++);
+        Assert.Equal(2, second);
+        Assert.False(single.started);
     }
 
     [Fact]
@@ -96,12 +104,20 @@ public class CoreScriptsTests : Scene
         muscle.right_leg = Leg(0.3f);
 
         Frames(1);
-        float before = rb.velocity.y;
+        // Gap 0.55 of 1.1: 700 a leg over one fixed step, no damping at the first contact nor once
+        // the gap stays.
+        float step = 2 * 700f / 10 * Time.fixedDeltaTime;
+        Assert.Equal(step, rb.velocity.y, 3);
         Frames(1);
-        // Gap 0.55 of 1.1: 700 a leg, no damping once the gap stays, over one fixed step.
-        Assert.Equal(2 * 700f / 10 * Time.fixedDeltaTime, rb.velocity.y - before, 3);
+        Assert.Equal(2 * step, rb.velocity.y, 3);
         Assert.NotEqual(Quaternion.identity, muscle.left_leg.leg.GetChild(0).localRotation);
         Assert.Equal(Quaternion.identity, muscle.left_leg.leg.localRotation);
+        // Back on the ground at gap 0.45 after losing it: no damping from the gap before.
+        body.transform.position = new Vector3(0, 3, 0);
+        Frames(1);
+        body.transform.position = new Vector3(0, 0.9f, 0);
+        Frames(1);
+        Assert.Equal(2 * step + 2 * 1400f * (1 - 0.45f / 1.1f) / 10 * Time.fixedDeltaTime, rb.velocity.y, 3);
     }
 
     [Fact]
@@ -153,5 +169,15 @@ public class CoreScriptsTests : Scene
         Assert.Equal(2, Graphics.calls.Count);
         Frames(1);
         Assert.Equal(2, Graphics.calls.Count);
+    }
+
+    [Fact]
+    public void FastInstancerDrawsAtMost1023InACall()
+    {
+        var root = Make("root").AddComponent<FastInstancer>();
+        var a = Mesh(Vector3.one);
+        for (int i = 0; i < 1100; i++) Box("a", default, default, a, root.transform);
+        Frames(1);
+        Assert.Equal(new[] { 1023, 77 }, Graphics.calls.Select(c => c.matrices.Length));
     }
 }

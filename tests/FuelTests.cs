@@ -180,6 +180,7 @@ public class FuelTests : Scene
         Make("lods").AddComponent<CellLODManager>();
         var far = Make("far").AddComponent<CellLOD>();
         far.hideGameObject = true;
+        var plain = Make("plain").AddComponent<CellLOD>();
         var cup = Box("cup", V * 0.2f, new Vector3(0, 0.7f, 1.5f));
         var go = cup.gameObject;
         go.SetActive(false);
@@ -192,7 +193,7 @@ public class FuelTests : Scene
         Press(Controls.Interact);
         pl.transform.position = Vector3.right * 100;
         Frames(1);
-        Assert.False(far.gameObject.activeInHierarchy);
+        Assert.False(far.gameObject.activeInHierarchy || plain.showed);
         Assert.True(cup.enabled);
 
         Press(Controls.Interact);

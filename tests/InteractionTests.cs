@@ -134,6 +134,23 @@ public class InteractionTests : Scene
     }
 
     [Fact]
+    public void DynamicDoorOnADownwardHingeIsPushedShut()
+    {
+        var pl = MakePlayer();
+        var go = Leaf(new HingeJoint(), out var rb);
+        go.GetComponent<HingeJoint>().axis = Vector3.down;
+        var door = go.AddComponent<DynamicDoor>();
+        Set(door, "rb", rb);
+        go.SetActive(true);
+        Look(pl, go.transform.position);
+        Press(Controls.Interact);
+        go.transform.localRotation = Quaternion.Euler(0, -40, 0);
+        rb.velocity = default;
+        Press(Controls.Interact);
+        Near(go.transform.forward * 4, rb.velocity);
+    }
+
+    [Fact]
     public void DynamicSliderSlidesOutAndLocksWhenBack()
     {
         var pl = MakePlayer();

@@ -152,6 +152,40 @@ public class ShopTests : Scene
     }
 
     [Fact]
+    public void OverflowOnThePlaceGoesOnTopOfThePlacedGoods()
+    {
+        Pick(cupShelf);
+        Pick(mugShelf);
+        shop.packSize = Vector2.one * 0.25f;
+        shop.Buy();
+        Frames(2);
+        Near(new Vector3(5.1f, 0.45f, 0.1f), At("mug(Clone)"));
+    }
+
+    [Fact]
+    public void BasketsTakeAChildRendererAndStopWhenNothingFits()
+    {
+        shop.useBaskets = true;
+        var prefab = MakeBasket(new Vector3(0, -80, 0));
+        shop.basket = prefab.gameObject;
+        shop.basketSpawner = Make("spawner", new Vector3(-5, 0, 0)).transform;
+        var jar = Make("jar", new Vector3(0, -70, 0));
+        Box("glass", new Vector3(0.2f, 0.3f, 0.2f), jar.transform.position, parent: jar.transform).sharedMaterial = new Material();
+        var item = jar.AddComponent<Item>();
+        item.id = 2;
+        Sing<GlobalLoader>.get.items = new[] { cup, mug, item };
+        Pick(Shelf(item, 0));
+        shop.Buy();
+        Frames(1);
+        Near(new Vector3(-5.2f, -0.05f, -0.2f), GameObject.Find("jar(Clone)").transform.GetChild(0).position);
+        prefab.area = Vector2.one * 0.1f;
+        Pick(cupShelf);
+        shop.Buy();
+        Frames(3);
+        Assert.False(Frozen("cup(Clone)"));
+    }
+
+    [Fact]
     public void BuyIsRefusedWithNothingABlockedPlaceOrTooLittleMoney()
     {
         shop.Buy();
