@@ -30,8 +30,9 @@ public class FastInstancer:MonoBehaviour {
     void Update() {
         // Only submesh 0 of each mesh is drawn, at most 1023 instances a call.
         Utils.Modify(filters,x=>{
-            for (int i=0;i<objs[x].Item2.Count;i+=1023) {
-                Graphics.DrawMeshInstanced(x,0,objs[x].Item1,objs[x].Item2.GetRange(i,Mathf.Min(1023,objs[x].Item2.Count-i)).ToArray());
+            List<Matrix4x4> m=objs[x].Item2;
+            for (int i=0;i<m.Count;i+=1023) {
+                Graphics.DrawMeshInstanced(x,0,objs[x].Item1,m.GetRange(i,Mathf.Min(1023,m.Count-i)).ToArray());
             }
         });
     }
