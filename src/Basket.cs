@@ -28,21 +28,21 @@ public class Basket : CommandReceiver
 		order.Clear();
 		// Bounds are read with rotation zeroed so they stay tight, then the rotation is restored
 		// for the cast.
-		Quaternion rotation = ((Component)rend).transform.rotation;
-		((Component)rend).transform.eulerAngles = default(Vector3);
-		Bounds bounds = ((Renderer)rend).bounds;
-		((Component)rend).transform.rotation = rotation;
+		Quaternion rotation = rend.transform.rotation;
+		rend.transform.eulerAngles = default(Vector3);
+		Bounds bounds = rend.bounds;
+		rend.transform.rotation = rotation;
 		// A zero-distance box cast only finds what overlaps the box.
-		RaycastHit[] array = Physics.BoxCastAll(bounds.center, bounds.extents, base.transform.up, ((Component)rend).transform.rotation, 0f);
+		RaycastHit[] array = Physics.BoxCastAll(bounds.center, bounds.extents, base.transform.up, rend.transform.rotation, 0f);
 		if (array == null || array.Length == 0)
 		{
 			return;
 		}
 		for (int i = 0; i < array.Length; i++)
 		{
-			Item component = ((Component)array[i].transform).GetComponent<Item>();
+			Item component = array[i].transform.GetComponent<Item>();
 			// Takes only items of volume 0.027 or less that are not baskets and not busy.
-			if (component != null && !(component.itemVolume > 0.027f) && ((Component)component).GetComponent<Basket>() == null && !component.busy)
+			if (component != null && !(component.itemVolume > 0.027f) && component.GetComponent<Basket>() == null && !component.busy)
 			{
 				component.Attach(rootT);
 				order.Add(component);

@@ -84,9 +84,9 @@ public class ReminderDialog : PlayerDialog
 		// Panel height follows the text: fixed header space plus text height plus a 3 unit margin.
 		sizeDelta.y = heightOffset + txt.preferredHeight + 3f;
 		self.sizeDelta = sizeDelta;
-		sizeDelta = ((Graphic)txt).rectTransform.sizeDelta;
+		sizeDelta = txt.rectTransform.sizeDelta;
 		sizeDelta.y = txt.preferredHeight + 3f;
-		((Graphic)txt).rectTransform.sizeDelta = sizeDelta;
+		txt.rectTransform.sizeDelta = sizeDelta;
 		labTxt.text = Language.ReadSentence(7205) + "(" + wTime + ")";
 		// The callback returns true to unregister; it ends on a session change or once the timer
 		// passes wTime.
@@ -99,7 +99,7 @@ public class ReminderDialog : PlayerDialog
 			timer += dt;
 			// Remaining seconds are rounded, e.g. wTime 5 and timer 2.6 shows "(2)".
 			labTxt.text = Language.ReadSentence(7205) + "(" + (wTime - Mathf.RoundToInt(timer)) + ")";
-			if (timer > (float)wTime)
+			if (timer > wTime)
 			{
 				labTxt.text = Language.ReadSentence(7205);
 				allowClose = true;

@@ -52,7 +52,7 @@ public class RoomSwitch : Raycast
 		highlighter.SetData(castDistance, cachedCodes[0], CursorType.Light, manualtags);
 		// Starts dark, whatever the light and mesh were set to in the scene.
 		lightEnabled = false;
-		((Behaviour)light).enabled = false;
+		light.enabled = false;
 		filter.sharedMesh = offState;
 	}
 
@@ -64,14 +64,14 @@ public class RoomSwitch : Raycast
 			lightEnabled = state;
 			if (lightEnabled)
 			{
-				((Behaviour)light).enabled = true;
+				light.enabled = true;
 				pl.PlaySound(onSound, 0.18f);
 				filter.sharedMesh = onState;
 				highlighter.UpdateData(cachedCodes[1], CursorType.Light);
 			}
 			else
 			{
-				((Behaviour)light).enabled = false;
+				light.enabled = false;
 				pl.PlaySound(offSound, 0.18f);
 				filter.sharedMesh = offState;
 				highlighter.UpdateData(cachedCodes[0], CursorType.Light);

@@ -86,11 +86,11 @@ public class Shop : MonoBehaviour
 		GameObject obj = new GameObject("shopitmm");
 		obj.AddComponent<MeshFilter>().sharedMesh = mesh;
 		MeshRenderer meshRenderer = obj.AddComponent<MeshRenderer>();
-		((Component)meshRenderer).transform.localScale = itm.transform.localScale;
-		((Component)meshRenderer).transform.rotation = itm.transform.rotation;
-		((Component)meshRenderer).gameObject.tag = Tags.interact;
-		((Component)meshRenderer).gameObject.AddComponent<BoxCollider>();
-		((Renderer)meshRenderer).sharedMaterial = sharedMaterial;
+		meshRenderer.transform.localScale = itm.transform.localScale;
+		meshRenderer.transform.rotation = itm.transform.rotation;
+		meshRenderer.gameObject.tag = Tags.interact;
+		meshRenderer.gameObject.AddComponent<BoxCollider>();
+		meshRenderer.sharedMaterial = sharedMaterial;
 		// The first item starts the packer; later adds need a started packer.
 		if (!currentPacker.started)
 		{
@@ -104,7 +104,7 @@ public class Shop : MonoBehaviour
 			return false;
 		}
 		// ToBoxItem keeps the source item and Shopitem so the pick can be undone.
-		ToBoxItem toBoxItem = ((Component)meshRenderer).gameObject.AddComponent<ToBoxItem>();
+		ToBoxItem toBoxItem = meshRenderer.gameObject.AddComponent<ToBoxItem>();
 		toBoxItem.Init(itm, source, meshRenderer, this);
 		boxItems.Add(toBoxItem);
 		UpdatePlate();
@@ -126,12 +126,12 @@ public class Shop : MonoBehaviour
 		{
 			return true;
 		}
-		Quaternion rotation = ((Component)spawnChecker).transform.rotation;
-		((Component)spawnChecker).transform.eulerAngles = default(Vector3);
-		Bounds bounds = ((Renderer)spawnChecker).bounds;
-		((Component)spawnChecker).transform.rotation = rotation;
+		Quaternion rotation = spawnChecker.transform.rotation;
+		spawnChecker.transform.eulerAngles = default(Vector3);
+		Bounds bounds = spawnChecker.bounds;
+		spawnChecker.transform.rotation = rotation;
 		// A spawn is blocked if any non-trigger collider on any layer overlaps the checker box.
-		if (Physics.CheckBox(bounds.center, bounds.extents, ((Component)spawnChecker).transform.rotation, int.MaxValue, QueryTriggerInteraction.Ignore))
+		if (Physics.CheckBox(bounds.center, bounds.extents, spawnChecker.transform.rotation, int.MaxValue, QueryTriggerInteraction.Ignore))
 		{
 			return false;
 		}
@@ -158,10 +158,10 @@ public class Shop : MonoBehaviour
 		for (int i = 0; i < boxItems.Count; i++)
 		{
 			ToBoxItem toBoxItem = boxItems[i];
-			Item item = Object.Instantiate(((Component)toBoxItem.id).gameObject).GetComponent<Item>();
+			Item item = Object.Instantiate(toBoxItem.id.gameObject).GetComponent<Item>();
 			newItems.Add(item);
 			item.Freeze();
-			remainers.Add(((Component)item).GetComponentInChildren<MeshRenderer>(true));
+			remainers.Add(item.GetComponentInChildren<MeshRenderer>(true));
 			// Removing while iterating, so i is decremented to stay on the next entry; the list
 			// ends empty.
 			boxItems.Remove(toBoxItem);
@@ -199,10 +199,10 @@ public class Shop : MonoBehaviour
 		for (int i = 0; i < boxItems.Count; i++)
 		{
 			ToBoxItem toBoxItem = boxItems[i];
-			Item item = Object.Instantiate(((Component)toBoxItem.id).gameObject).GetComponent<Item>();
+			Item item = Object.Instantiate(toBoxItem.id.gameObject).GetComponent<Item>();
 			newItems.Add(item);
 			item.Freeze();
-			remainers.Add(((Component)item).GetComponentInChildren<MeshRenderer>(true));
+			remainers.Add(item.GetComponentInChildren<MeshRenderer>(true));
 			boxItems.Remove(toBoxItem);
 			Object.Destroy(toBoxItem.gameObject);
 			i--;

@@ -42,7 +42,7 @@ public class Shopitem : Raycast
 		list.AddRange(GetComponentsInChildren<MeshRenderer>());
 		list.AddRange(GetComponentsInChildren<Collider>());
 		LODGroup component = GetComponent<LODGroup>();
-		if ((Object)component != (Object)null)
+		if (component != null)
 		{
 			list.Add(component);
 		}
@@ -71,7 +71,7 @@ public class Shopitem : Raycast
 	{
 		Utils.Modify(GetComponentsInChildren<MeshRenderer>(), delegate(MeshRenderer x)
 		{
-			((Renderer)x).enabled = true;
+			x.enabled = true;
 		});
 		GetComponent<Collider>().enabled = true;
 	}
@@ -83,7 +83,7 @@ public class Shopitem : Raycast
 	{
 		Utils.Modify(GetComponentsInChildren<MeshRenderer>(), delegate(MeshRenderer x)
 		{
-			((Renderer)x).enabled = false;
+			x.enabled = false;
 		});
 		GetComponent<Collider>().enabled = false;
 	}

@@ -14,7 +14,7 @@ public class SingleCoroutine
 
 	private bool ended;
 
-	public bool started => (object)corut != null;
+	public bool started => corut != null;
 
 	public SingleCoroutine(MonoBehaviour beh)
 	{
@@ -58,7 +58,7 @@ public class SingleCoroutine
 
 	public void Reset()
 	{
-		if ((object)corut != null)
+		if (corut != null)
 		{
 			beh.StopCoroutine(corut);
 		}
