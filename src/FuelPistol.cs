@@ -43,8 +43,8 @@ public class FuelPistol:Raycast {
     }
 
     void Start() {
-        // The hook is put on layer 11 so the overlap sphere finds it alongside fillables.
-        homeCheck.gameObject.layer=11;
+        // The hook is put on the fillables' layer so the overlap sphere finds it alongside them.
+        homeCheck.gameObject.layer=Fillable.layer;
         source=GetComponent<AudioSource>();
         selfcollid=GetComponent<Collider>();
         startrot=transform.rotation;
@@ -180,9 +180,9 @@ public class FuelPistol:Raycast {
             lastFill=null;
         }
         int count;
-        // Radius 0.2 around the tip, layer 11 only. At most 4 colliders are checked, which is the
-        // size of results.
-        if ((count=Physics.OverlapSphereNonAlloc(endPivot.transform.position,0.2f,results,1<<11))>0) {
+        // Radius 0.2 around the tip, the fillables' layer only. At most 4 colliders are checked,
+        // which is the size of results.
+        if ((count=Physics.OverlapSphereNonAlloc(endPivot.transform.position,0.2f,results,1<<Fillable.layer))>0) {
             IFillable fl;
             for (int i=0;i<count;i++) {
                 if (results[i]==homeCheck&&lastFill==null) {

@@ -33,8 +33,8 @@ public class FuelTank:Raycast,Canister.ICap,IFillable {
     MeshFilter rend;
 
     void Awake() {
-        // Layer 11, so FuelPistol's overlap sphere can find this tank.
-        gameObject.layer=11;
+        // The fillables' layer, so FuelPistol's overlap sphere can find this tank.
+        gameObject.layer=Fillable.layer;
         mainRb=GetComponentInParent<Rigidbody>();
         can=GetComponentInParent<Canister>();
         pl=Sing<Player>.get;
