@@ -33,19 +33,19 @@ public class Basket : CommandReceiver
 		Bounds bounds = rend.bounds;
 		rend.transform.rotation = rotation;
 		// A zero-distance box cast only finds what overlaps the box.
-		RaycastHit[] array = Physics.BoxCastAll(bounds.center, bounds.extents, base.transform.up, rend.transform.rotation, 0f);
-		if (array == null || array.Length == 0)
+		RaycastHit[] hits = Physics.BoxCastAll(bounds.center, bounds.extents, base.transform.up, rend.transform.rotation, 0f);
+		if (hits == null || hits.Length == 0)
 		{
 			return;
 		}
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < hits.Length; i++)
 		{
-			Item component = array[i].transform.GetComponent<Item>();
+			Item item = hits[i].transform.GetComponent<Item>();
 			// Takes only items of volume 0.027 or less that are not baskets and not busy.
-			if (component != null && !(component.itemVolume > 0.027f) && component.GetComponent<Basket>() == null && !component.busy)
+			if (item != null && !(item.itemVolume > 0.027f) && item.GetComponent<Basket>() == null && !item.busy)
 			{
-				component.Attach(rootT);
-				order.Add(component);
+				item.Attach(rootT);
+				order.Add(item);
 			}
 		}
 	}

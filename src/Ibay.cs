@@ -103,8 +103,8 @@ public class Ibay : MonoBehaviour, IDay, INotifable, ISaveable
 	{
 		if (state == ItemState.NonWorking)
 			return new float[2];
-		var qq = Enum.GetValues(typeof(ItemState));
-		float t = 1f / (qq.Length - 1);
+		var states = Enum.GetValues(typeof(ItemState));
+		float t = 1f / (states.Length - 1);
 		return new float[2] { t * (state.tint() - 1), t * state.tint() };
 	}
 
@@ -114,15 +114,15 @@ public class Ibay : MonoBehaviour, IDay, INotifable, ISaveable
 	/// </summary>
 	public static ItemState GetState(float durab)
 	{
-		var qq = Enum.GetValues(typeof(ItemState));
-		float t = 1f / (qq.Length - 1);
+		var states = Enum.GetValues(typeof(ItemState));
+		float t = 1f / (states.Length - 1);
 		durab = Mathf.Clamp01(durab);
 		durab -= 0.01f;
 
 		if (durab <= 0.01f) return ItemState.NonWorking;
 
 		// The +1 skips enum index 0, which the early return above already covers.
-		return (ItemState)qq.GetValue((int)(durab / t) + 1);
+		return (ItemState)states.GetValue((int)(durab / t) + 1);
 	}
 
 	private void Awake()
@@ -223,8 +223,6 @@ public class Ibay : MonoBehaviour, IDay, INotifable, ISaveable
 	}
 	private void UpdateDay()
 	{
-		var day = Sing<DayCycle>.get.GetDay();
-
 		// i-- after RemoveAt keeps the loop from skipping the element that shifts into slot i.
 		// Each overdue listing counts as a sale for its seller.
 		ibayitems.Change(x =>
@@ -242,17 +240,17 @@ public class Ibay : MonoBehaviour, IDay, INotifable, ISaveable
 		GenerateRandomItems();
 	}
 
-	float timeupdater;
+	float secondTimer;
 	float timer = 0;
 	float waiter = 30000;
 	private void FixedUpdate()
 	{
 		// Listeners get the real elapsed seconds, about 1 per call, not one fixed step.
-		timeupdater += Time.fixedDeltaTime;
-		if (timeupdater > 1f)
+		secondTimer += Time.fixedDeltaTime;
+		if (secondTimer > 1f)
 		{
-			timeUpdater.Invoke(timeupdater);
-			timeupdater = 0f;
+			timeUpdater.Invoke(secondTimer);
+			secondTimer = 0f;
 		}
 
 		timer += Time.fixedDeltaTime;
@@ -291,11 +289,11 @@ public class Ibay : MonoBehaviour, IDay, INotifable, ISaveable
 
 		// Up to 9 listings from any template, plus up to 10 from templates priced at 16 or less or
 		// within avMoney. The same template can land in both groups.
-		int radomsCount = Mathf.Min(9, itemTemplates.Length);
-		var templates = itemTemplates.SelectRandom(radomsCount);
+		int randomCount = Mathf.Min(9, itemTemplates.Length);
+		var templates = itemTemplates.SelectRandom(randomCount);
 		var anotherTemplates = itemTemplates.Where(x => x.price <= 16 || !(x.price > avMoney));
-		radomsCount = Mathf.Min(anotherTemplates.Count(), 10);
-		templates.AddRange(anotherTemplates.SelectRandom(radomsCount));
+		randomCount = Mathf.Min(anotherTemplates.Count(), 10);
+		templates.AddRange(anotherTemplates.SelectRandom(randomCount));
 		ibayitems.Change(x =>
 		{
 			for (int i = 0; i < templates.Count; ++i)
@@ -366,7 +364,7 @@ public class Ibay : MonoBehaviour, IDay, INotifable, ISaveable
 	/// The worth of a sold item relative to the asking price, never valued below minPrice.
 	/// Durability 0.5, normalPrice 100, minPrice 30 and price 40 give max(50, 30) / 40 = 1.25.
 	/// </summary>
-	public static float DurabilityMatch(IbaySold solder, int price) => Mathf.Max(solder.Durability() * solder.normalPrice, solder.minPrice) / price;
+	public static float DurabilityMatch(IbaySold sold, int price) => Mathf.Max(sold.Durability() * sold.normalPrice, sold.minPrice) / price;
 
 	/// <summary>
 	/// A new seller sits at 0.5. From 10 sales on it depends only on rating, from 0.1 at rating 0
@@ -441,20 +439,20 @@ public class Ibay : MonoBehaviour, IDay, INotifable, ISaveable
 		pageProfile = window.transform.Find("pageProfile");
 		pageSells = window.transform.Find("pageSells");
 		pageNotify = window.transform.Find("pageNotify"); 
-		label[] ls = new label[] { finder, profile, notific, sells };
-		Transform[] corresponds = new Transform[] { pageFind.transform, pageProfile, pageNotify, pageSells };
+		label[] tabs = new label[] { finder, profile, notific, sells };
+		Transform[] pages = new Transform[] { pageFind.transform, pageProfile, pageNotify, pageSells };
 		// Each tab greys all tabs and hides their pages, then highlights itself and shows its own
-		// page. ls and corresponds must stay index-aligned.
-		ls.Modify((x, id) =>
+		// page. tabs and pages must stay index-aligned.
+		tabs.Modify((x, id) =>
 		{
 			x.OnClick.AddListener(() =>
 			{
-				ls.Modify((y, i) => {
+				tabs.Modify((y, i) => {
 					y.transform.GetChild(0).GetComponent<Image>().color = new Color(0.44f, 0.44f, 0.44f); 
-					corresponds[i].gameObject.SetActive(false); }
+					pages[i].gameObject.SetActive(false); }
 				);
 				x.transform.GetChild(0).GetComponent<Image>().color = Color.blue;
-				corresponds[id].gameObject.SetActive(true);
+				pages[id].gameObject.SetActive(true);
 			});
 		});
 		GenerateRandomItems();
@@ -472,9 +470,9 @@ public class Ibay : MonoBehaviour, IDay, INotifable, ISaveable
 	{
 		everyDayIncome.RemoveAt(0);
 		var money = Sing<Money>.get;
-		int money2 = (int)(money.cardmoney.val + money.walletmoney.val);
-		everyDayIncome.Add( Mathf.Max(money2 - lastDayMoney, 0) );
-		lastDayMoney = money2;
+		int todayMoney = (int)(money.cardmoney.val + money.walletmoney.val);
+		everyDayIncome.Add( Mathf.Max(todayMoney - lastDayMoney, 0) );
+		lastDayMoney = todayMoney;
 		timer = 0;
 		GenerateRandomItems();
 		waiter = UnityEngine.Random.Range(100, 400);
@@ -485,9 +483,9 @@ public class Ibay : MonoBehaviour, IDay, INotifable, ISaveable
 	{
 		public int mySells;
 		public float myRating;
-		public PersonalData(int msls, float myrt)
+		public PersonalData(int mySells, float myRating)
 		{
-			this.mySells = msls; this.myRating = myrt;
+			this.mySells = mySells; this.myRating = myRating;
 		}
 	}
 }

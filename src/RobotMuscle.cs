@@ -105,17 +105,17 @@ public class RobotMuscle : MonoBehaviour
 		// Layer mask -16389 leaves out layers 0 and 14 so the ray skips those layers.
 		if (Physics.Raycast(right_leg.touchpoint.position, right_leg.vector, out var hitInfo, maxdistance, -16389))
 		{
-			float num = Mathf.Abs((hitInfo.point - right_leg.touchpoint.position).y);
+			float gap = Mathf.Abs((hitInfo.point - right_leg.touchpoint.position).y);
 			// Spring term: 1400 at zero gap, dropping to 0 at the full 1.1 height, e.g. gap 0.55
 			// gives 700.
-			float num2 = 1400f * (1f - num / heightdistance);
+			float spring = 1400f * (1f - gap / heightdistance);
 			// Damping term from how fast the gap shrank since the last step; it is positive while
 			// compressing, and none on the first step of a contact, when there is no last gap.
-			float num3 = right_leg.lastlen > 0f ? 200f * ((right_leg.lastlen - num) / Time.fixedDeltaTime) : 0f;
-			right_leg.lastlen = num;
+			float damping = right_leg.lastlen > 0f ? 200f * ((right_leg.lastlen - gap) / Time.fixedDeltaTime) : 0f;
+			right_leg.lastlen = gap;
 			right_leg.hitpoint = hitInfo.point;
 			IKBody.CalculatePoses(rightik, hitInfo.point, pointer, r_strot);
-			rigid.AddForceAtPosition(right_leg.forcevector * (num2 + num3), hitInfo.point);
+			rigid.AddForceAtPosition(right_leg.forcevector * (spring + damping), hitInfo.point);
 		}
 		else
 		{
@@ -123,14 +123,13 @@ public class RobotMuscle : MonoBehaviour
 		}
 		if (Physics.Raycast(left_leg.touchpoint.position, left_leg.vector, out hitInfo, maxdistance, -16389))
 		{
-			float num4 = Mathf.Abs((hitInfo.point - left_leg.touchpoint.position).y);
-			float num5 = 1400f * (1f - num4 / heightdistance);
-			float num6 = left_leg.lastlen > 0f ? 200f * ((left_leg.lastlen - num4) / Time.fixedDeltaTime) : 0f;
-			float num7 = num5 + num6;
-			left_leg.lastlen = num4;
+			float gap = Mathf.Abs((hitInfo.point - left_leg.touchpoint.position).y);
+			float spring = 1400f * (1f - gap / heightdistance);
+			float damping = left_leg.lastlen > 0f ? 200f * ((left_leg.lastlen - gap) / Time.fixedDeltaTime) : 0f;
+			left_leg.lastlen = gap;
 			left_leg.hitpoint = hitInfo.point;
 			IKBody.CalculatePoses(leftik, hitInfo.point, pointer, l_strot);
-			rigid.AddForceAtPosition(left_leg.forcevector * num7, hitInfo.point);
+			rigid.AddForceAtPosition(left_leg.forcevector * (spring + damping), hitInfo.point);
 		}
 		else
 		{

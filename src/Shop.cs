@@ -77,15 +77,15 @@ public class Shop : MonoBehaviour
 
 	public bool ToBox(Item itm, Shopitem source)
 	{
-		MeshFilter componentInChildren = itm.GetComponentInChildren<MeshFilter>(includeInactive: true);
-		Mesh mesh = componentInChildren.sharedMesh;
-		MeshRenderer componentInChildren2 = itm.GetComponentInChildren<MeshRenderer>(includeInactive: true);
-		Material sharedMaterial = componentInChildren2.sharedMaterial;
+		MeshFilter filter = itm.GetComponentInChildren<MeshFilter>(includeInactive: true);
+		Mesh mesh = filter.sharedMesh;
+		MeshRenderer itemRenderer = itm.GetComponentInChildren<MeshRenderer>(includeInactive: true);
+		Material sharedMaterial = itemRenderer.sharedMaterial;
 		// Creates a display copy using the item's mesh and material; the real item is spawned only
 		// after purchase.
-		GameObject obj = new GameObject("shopitmm");
-		obj.AddComponent<MeshFilter>().sharedMesh = mesh;
-		MeshRenderer meshRenderer = obj.AddComponent<MeshRenderer>();
+		GameObject copy = new GameObject("shopitmm");
+		copy.AddComponent<MeshFilter>().sharedMesh = mesh;
+		MeshRenderer meshRenderer = copy.AddComponent<MeshRenderer>();
 		meshRenderer.transform.localScale = itm.transform.localScale;
 		meshRenderer.transform.rotation = itm.transform.rotation;
 		meshRenderer.gameObject.tag = Tags.interact;
@@ -140,21 +140,19 @@ public class Shop : MonoBehaviour
 
 	private int GetAllPrice()
 	{
-		int num = 0;
+		int sum = 0;
 		for (int i = 0; i < boxItems.Count; i++)
 		{
-			num += boxItems[i].price;
+			sum += boxItems[i].price;
 		}
-		return num;
+		return sum;
 	}
 
 	private IEnumerator SpawnItemsOnPlace()
 	{
-		GlobalLoader loader = Sing<GlobalLoader>.get;
 		List<MeshRenderer> remainers = new List<MeshRenderer>();
 		List<Item> newItems = new List<Item>();
-		// Local packer shadows the field; the field is only cleared below.
-		BinPacking currentPacker = default(BinPacking);
+		BinPacking packer = default(BinPacking);
 		for (int i = 0; i < boxItems.Count; i++)
 		{
 			ToBoxItem toBoxItem = boxItems[i];
@@ -168,19 +166,19 @@ public class Shop : MonoBehaviour
 			Object.Destroy(toBoxItem.gameObject);
 			i--;
 		}
-		this.currentPacker = default(BinPacking);
-		currentPacker.Start(spawnPlace.position, 0.45f, packSize, remainers.ToArray());
-		currentPacker.PackItems(out var l2, out var leftover);
+		currentPacker = default(BinPacking);
+		packer.Start(spawnPlace.position, 0.45f, packSize, remainers.ToArray());
+		packer.PackItems(out var leftItems, out var putters);
 		// Leftovers are packed again each frame, each pass on top of what is placed already, until
 		// everything is placed or a pass places nothing.
-		for (int j = 0, n = remainers.Count; l2.Count > 0 && l2.Count < n; j++)
+		for (int j = 0, n = remainers.Count; leftItems.Count > 0 && leftItems.Count < n; j++)
 		{
 			yield return null;
-			n = l2.Count;
+			n = leftItems.Count;
 			Vector3 pos = spawnPlace.position;
-			pos.y = remainers.Except(l2).Max((MeshRenderer x) => x.bounds.max.y);
-			currentPacker.Start(pos, 0.45f, packSize, l2.ToArray());
-			currentPacker.PackItems(out l2, out leftover);
+			pos.y = remainers.Except(leftItems).Max((MeshRenderer x) => x.bounds.max.y);
+			packer.Start(pos, 0.45f, packSize, leftItems.ToArray());
+			packer.PackItems(out leftItems, out putters);
 		}
 		Utils.Modify(newItems, delegate(Item x)
 		{
@@ -190,10 +188,9 @@ public class Shop : MonoBehaviour
 
 	private IEnumerator SpawnItemsInBaskets()
 	{
-		GlobalLoader loader = Sing<GlobalLoader>.get;
 		List<MeshRenderer> remainers = new List<MeshRenderer>();
 		List<Item> newItems = new List<Item>();
-		BinPacking currentPacker = default(BinPacking);
+		BinPacking packer = default(BinPacking);
 		// The first basket is spawned before packing; more are added below for overflow.
 		Basket basket = Object.Instantiate(this.basket, basketSpawner.transform.position, Quaternion.identity).GetComponentInChildren<Basket>();
 		for (int i = 0; i < boxItems.Count; i++)
@@ -207,20 +204,20 @@ public class Shop : MonoBehaviour
 			Object.Destroy(toBoxItem.gameObject);
 			i--;
 		}
-		this.currentPacker = default(BinPacking);
-		currentPacker.Start(basket.itemSpawner.transform.position, basketHeight, basket.area, remainers.ToArray());
-		currentPacker.PackItems(out var l2, out var leftover);
+		currentPacker = default(BinPacking);
+		packer.Start(basket.itemSpawner.transform.position, basketHeight, basket.area, remainers.ToArray());
+		packer.PackItems(out var leftItems, out var putters);
 		basket.transform.eulerAngles = basketRot;
 		// Overflow baskets follow until everything is placed or a basket takes nothing.
-		for (int j = 0, n = remainers.Count; l2.Count > 0 && l2.Count < n; j++)
+		for (int j = 0, n = remainers.Count; leftItems.Count > 0 && leftItems.Count < n; j++)
 		{
 			yield return null;
-			n = l2.Count;
+			n = leftItems.Count;
 			// Each overflow basket is shifted by offset times its index, e.g. the second one at
 			// one offset.
 			basket = Object.Instantiate(this.basket, basketSpawner.transform.position + offset * (j + 1), Quaternion.identity).GetComponentInChildren<Basket>();
-			currentPacker.Start(basket.itemSpawner.transform.position, basketHeight, basket.area, l2.ToArray());
-			currentPacker.PackItems(out l2, out leftover);
+			packer.Start(basket.itemSpawner.transform.position, basketHeight, basket.area, leftItems.ToArray());
+			packer.PackItems(out leftItems, out putters);
 			basket.transform.eulerAngles = basketRot;
 		}
 		// Items stay frozen until all are placed, so physics does not disturb the packing.
@@ -242,9 +239,8 @@ public class Shop : MonoBehaviour
 			Sing<ErrorHandler>.get.ShowError(8801, ErrorType.Neutral, false);
 			return;
 		}
-		Money obj = Sing<Money>.get;
 		// Price is passed as a callback, so it is computed when Money asks for it.
-		obj.Buy(() => GetAllPrice(), delegate(bool x)
+		Sing<Money>.get.Buy(() => GetAllPrice(), delegate(bool x)
 		{
 			if (x)
 			{

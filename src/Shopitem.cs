@@ -41,10 +41,10 @@ public class Shopitem : Raycast
 		System.Collections.Generic.List<Component> list = new System.Collections.Generic.List<Component>();
 		list.AddRange(GetComponentsInChildren<MeshRenderer>());
 		list.AddRange(GetComponentsInChildren<Collider>());
-		LODGroup component = GetComponent<LODGroup>();
-		if (component != null)
+		LODGroup lodGroup = GetComponent<LODGroup>();
+		if (lodGroup != null)
 		{
-			list.Add(component);
+			list.Add(lodGroup);
 		}
 		// LODItem gets the renderers, colliders and LOD group to toggle.
 		lditem.beh = list.ToArray();
