@@ -71,7 +71,7 @@ public struct BinPacking
         Vector3 stpos,
         float maxheight,
         Vector2 putArea,
-        MeshRenderer[] bns)
+        MeshRenderer[] renderers)
     {
         started = true;
         startpos = stpos;
@@ -82,24 +82,24 @@ public struct BinPacking
         List<MeshRenderer> rs = new List<MeshRenderer>();
         List<Bounds> bs = new List<Bounds>();
         Dictionary<Mesh, ColumnData> cols = new Dictionary<Mesh, ColumnData>();
-        bnds = bns.Select(x => x.bounds).ToArray();
+        bnds = renderers.Select(x => x.bounds).ToArray();
         for (int i = 0; i < bnds.Length; i++)
         {
             // Objects taller than half of maxheight are never stacked and are packed alone.
             if (bnds[i].size.y * 2 > maxheight)
             {
-                rs.Add(bns[i]);
+                rs.Add(renderers[i]);
                 bs.Add(bnds[i]);
                 continue;
             }
 
-            MeshFilter f = bns[i].GetComponent<MeshFilter>();
+            MeshFilter f = renderers[i].GetComponent<MeshFilter>();
             Mesh m = f.sharedMesh;
 
             if (cols.ContainsKey(m))
             {
                 // Full column is closed out and a new one started with this renderer as its base.
-                if (!cols[m].AddRenderer(maxheight, bns[i], bnds[i].size.y))
+                if (!cols[m].AddRenderer(maxheight, renderers[i], bnds[i].size.y))
                 {
                     ColumnData oldc = cols[m];
                     cols.Remove(m);
@@ -107,11 +107,11 @@ public struct BinPacking
 
                     cols.Add(m, new ColumnData
                     {
-                        mainRend = bns[i],
+                        mainRend = renderers[i],
                         bound = bnds[i],
                         allheight = bnds[i].size.y
                     });
-                    rs.Add(bns[i]);
+                    rs.Add(renderers[i]);
                     bs.Add(bnds[i]);
                 }
             }
@@ -119,7 +119,7 @@ public struct BinPacking
             {
                 ColumnData cr = new ColumnData
                 {
-                    mainRend = bns[i],
+                    mainRend = renderers[i],
                     bound = bnds[i],
                     allheight = bnds[i].size.y
                 };
@@ -133,16 +133,14 @@ public struct BinPacking
         {
             column.Add(item.mainRend, item);
         }
-        var w = rs;
         // Larger footprints are packed first; both arrays use the same key so rnds[i] matches
         // bnds[i], assuming equal areas keep their relative order.
-        rnds = w.OrderByDescending(x =>
+        rnds = rs.OrderByDescending(x =>
         {
             Bounds b = x.bounds;
             return b.size.x * b.size.z;
         }).ToArray();
-        var wb = bs;
-        bnds = wb.OrderByDescending(x => x.size.x * x.size.z).ToArray();
+        bnds = bs.OrderByDescending(x => x.size.x * x.size.z).ToArray();
         // Smallest footprint; leftover areas below it are dropped. An empty input makes this index
         // -1 and throws.
         minArea = bnds[bnds.Length - 1].size.x * bnds[bnds.Length - 1].size.z;
@@ -152,14 +150,14 @@ public struct BinPacking
     /// <summary>
     /// Packs one more renderer into the remaining free areas and places it at once.
     /// </summary>
-    public bool Add(MeshRenderer m_r)
+    public bool Add(MeshRenderer rend)
     {
-        ResultRect reslt;
-        if (PackOne(m_r, m_r.bounds, null, out reslt))
+        ResultRect result;
+        if (PackOne(rend, rend.bounds, null, out result))
         {
-            addKeys.Remove(m_r);
-            addKeys.Add(m_r, reslt);
-            PackOneItem(reslt, startpos);
+            addKeys.Remove(rend);
+            addKeys.Add(rend, result);
+            PackOneItem(result, startpos);
             return true;
         }
         return false;
@@ -167,12 +165,12 @@ public struct BinPacking
     /// <summary>
     /// Returns the used area to the free list; the renderer itself is not moved.
     /// </summary>
-    public bool Delete(MeshRenderer m_r)
+    public bool Delete(MeshRenderer rend)
     {
-        if (!addKeys.ContainsKey(m_r)) return false;
+        if (!addKeys.ContainsKey(rend)) return false;
 
-        var res = addKeys[m_r];
-        addKeys.Remove(m_r);
+        var res = addKeys[rend];
+        addKeys.Remove(rend);
         putAreas.Add(res.putar);
         return true;
     }
@@ -215,11 +213,11 @@ public struct BinPacking
         }
     }
 
-    private bool PackOne(MeshRenderer ren, Bounds bn, List<PutArea> outPuts, out ResultRect reslt)
+    private bool PackOne(MeshRenderer ren, Bounds bn, List<PutArea> outPuts, out ResultRect result)
     {
-        reslt = default;
+        result = default;
         int index = Int32.MaxValue;
-        float minarea = Int32.MaxValue;
+        float bestArea = Int32.MaxValue;
         bool rot = false;
         Vector2 ysize = new Vector2(bn.size.x, bn.size.z);
         for (int i = 0; i < putAreas.Count; i++)
@@ -241,9 +239,9 @@ public struct BinPacking
                 rv = true;
             }
 
-            if (area < minarea)
+            if (area < bestArea)
             {
-                minarea = area;
+                bestArea = area;
                 index = i;
                 rot = rv;
             }
@@ -258,12 +256,12 @@ public struct BinPacking
         var ptar = putAreas[index];
         var pt = ptar;
         pt.size = ysiz;
-        reslt = new ResultRect(pt, bn, ren, putAreas[index].pos, rot ? 90 : 0);
+        result = new ResultRect(pt, bn, ren, putAreas[index].pos, rot ? 90 : 0);
         if (outPuts != null) outPuts.Add(ptar);
         putAreas.RemoveAt(index);
         // Split of the used area: a strip to the right as tall as the item, and a full-width strip
         // above. E.g. item 2x1 in area 5x4 leaves 3x1 at x+2 and 5x3 at y+1.
-        var nwAreas = new PutArea[]
+        var newAreas = new PutArea[]
         {
             new PutArea
             (
@@ -275,11 +273,11 @@ public struct BinPacking
 
         for (int i = 0; i < 2; i++)
         {
-            float area = nwAreas[i].size.x * nwAreas[i].size.y;
+            float area = newAreas[i].size.x * newAreas[i].size.y;
             if (area >= minArea)
             {
-                putAreas.Add(nwAreas[i]);
-                if (outPuts != null) outPuts.Add(nwAreas[i]);
+                putAreas.Add(newAreas[i]);
+                if (outPuts != null) outPuts.Add(newAreas[i]);
             }
         }
         return true;
@@ -291,13 +289,13 @@ public struct BinPacking
         outPuts = new List<PutArea>();
         for (int i = 0; i < bnds.Length; i++)
         {
-            ResultRect reslt;
-            if (!PackOne(rnds[i], bnds[i], outPuts, out reslt))
+            ResultRect result;
+            if (!PackOne(rnds[i], bnds[i], outPuts, out result))
             {
                 exbounds.Add(rnds[i]);
                 continue;
             }
-            results.Add(reslt);
+            results.Add(result);
         }
 
         return results;
@@ -338,13 +336,13 @@ public struct BinPacking
     }
     public void PackItems(out List<MeshRenderer> exbounds, out List<PutArea> outPuts)
     {
-        var reults = Pack(out exbounds, out outPuts);
-        int c = reults.Count;
+        var packed = Pack(out exbounds, out outPuts);
+        int c = packed.Count;
 
         for (int i = 0; i < c; i++)
         {
 
-            PackOneItem(reults[i], startpos);
+            PackOneItem(packed[i], startpos);
         }
         // Count captured first so appended column members are not themselves expanded.
         int ex = exbounds.Count;
