@@ -38,7 +38,7 @@ public class DynamicDoor : Door
 
     ItemHighlight highlighter;
     Player pl;
-    ItemDescriptor.Code[] arr;
+    ItemDescriptor.Code[] codes;
     Collider[] collids;
     JointLimits limit;
     Vector3 connectedAnchor;
@@ -46,7 +46,7 @@ public class DynamicDoor : Door
     Vector3 axis;
     Vector3 stAnchor;
     Vector3 invForward;
-    CharacterController player;
+    CharacterController playerController;
     /// <summary>
     /// Snaps the door back to its start pose while disabled, keeping the live pose to restore on
     /// enable.
@@ -87,8 +87,8 @@ public class DynamicDoor : Door
             j.useLimits = true;
             j.limits = limit;
             jnt = j;
-            arr[0] = closeCode;
-            highlighter.UpdateData(arr, CursorType.Take);
+            codes[0] = closeCode;
+            highlighter.UpdateData(codes, CursorType.Take);
             opened = true;
 
             // Pose is reset before the anchor is set and force applied, so the hinge starts from
@@ -100,7 +100,7 @@ public class DynamicDoor : Door
             // Impulse scales with mass, so heavy and light doors open at the same speed.
             rb.AddForce(direction * transform.forward * rb.mass * force, ForceMode.Impulse);
             onOpen.Invoke();
-            if (disableCollOnOpen) Utils.Modify(collids, x => Physics.IgnoreCollision(player, x, true));
+            if (disableCollOnOpen) Utils.Modify(collids, x => Physics.IgnoreCollision(playerController, x, true));
         }
         else
         {
@@ -134,8 +134,8 @@ public class DynamicDoor : Door
             if (Quaternion.Angle(rb.transform.localRotation, stRot) < 1)
             {
                 opened = false;
-                arr[0] = openCode;
-                highlighter.UpdateData(arr, CursorType.Take);
+                codes[0] = openCode;
+                highlighter.UpdateData(codes, CursorType.Take);
 
                 // Snaps exactly to the start pose so the FixedJoint locks without a residual
                 // offset.
@@ -145,7 +145,7 @@ public class DynamicDoor : Door
                 Destroy(jnt);
                 CreateFixedJoint();
                 onClose.Invoke();
-                if (disableCollOnOpen) Utils.Modify(collids, x => Physics.IgnoreCollision(player, x, false));
+                if (disableCollOnOpen) Utils.Modify(collids, x => Physics.IgnoreCollision(playerController, x, false));
                 closeCorut.EndCoroutine();
                 yield break;
             }
@@ -167,7 +167,7 @@ public class DynamicDoor : Door
     void Awake()
     {
         closeInvert = invertClose ? -1 : 1;
-        player = Sing<Player>.get.controller;
+        playerController = Sing<Player>.get.controller;
         collids = rb.GetComponents<Collider>();
         invForward = -transform.forward;
         // Values of 0.01 or below fall back to a force of 2.
@@ -175,7 +175,7 @@ public class DynamicDoor : Door
         else force = 2;
         closeCorut = new SingleCoroutine(this);
         triggerCorut = new SingleCoroutine(this);
-        arr = new ItemDescriptor.Code[] { openCode };
+        codes = new ItemDescriptor.Code[] { openCode };
         pl = Sing<Player>.get;
 
         HingeJoint j = rb.GetComponent<HingeJoint>();
@@ -194,7 +194,7 @@ public class DynamicDoor : Door
         stPos = rb.transform.localPosition;
         highlighter = gameObject.AddComponent<ItemHighlight>();
         highlighter.outlined = outline;
-        highlighter.SetData(distance, arr, CursorType.Take, manualtags);
+        highlighter.SetData(distance, codes, CursorType.Take, manualtags);
         savedRot = rb.transform.localRotation;
         savedPos = rb.transform.localPosition;
 

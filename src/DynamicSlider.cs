@@ -33,7 +33,7 @@ public class DynamicSlider : Raycast
 
     ItemHighlight highlighter;
     Player pl;
-    ItemDescriptor.Code[] arr;
+    ItemDescriptor.Code[] codes;
     Collider[] collids;
     SoftJointLimit limit;
     Vector3 connectedAnchor;
@@ -41,7 +41,7 @@ public class DynamicSlider : Raycast
     Vector3 axis;
     Vector3 stAnchor;
     Vector3 invForward;
-    CharacterController player;
+    CharacterController playerController;
     ConfigurableJointMotion xMotion;
     ConfigurableJointMotion yMotion;
     ConfigurableJointMotion zMotion;
@@ -78,8 +78,8 @@ public class DynamicSlider : Raycast
             j.yDrive = yDrive;
             j.zDrive = zDrive;
             jnt = j;
-            arr[0] = closeCode;
-            highlighter.UpdateData(arr, CursorType.Take);
+            codes[0] = closeCode;
+            highlighter.UpdateData(codes, CursorType.Take);
             opened = true;
 
             // Pose reset before the anchor and impulse so the slide starts from the closed
@@ -91,7 +91,7 @@ public class DynamicSlider : Raycast
             // Mass-scaled impulse gives the same opening speed whatever the mass.
             rb.AddForce(direction * transform.forward * rb.mass * force, ForceMode.Impulse);
             onOpen.Invoke();
-            if (disableCollOnOpen) Utils.Modify(collids, x => Physics.IgnoreCollision(player, x, true));
+            if (disableCollOnOpen) Utils.Modify(collids, x => Physics.IgnoreCollision(playerController, x, true));
         }
         else
         {
@@ -113,8 +113,8 @@ public class DynamicSlider : Raycast
             if ((stPos - rb.transform.localPosition).magnitude < 0.03f)
             {
                 opened = false;
-                arr[0] = openCode;
-                highlighter.UpdateData(arr, CursorType.Take);
+                codes[0] = openCode;
+                highlighter.UpdateData(codes, CursorType.Take);
 
                 rb.transform.localPosition = stPos;
                 rb.transform.localRotation = stRot;
@@ -123,7 +123,7 @@ public class DynamicSlider : Raycast
                 Destroy(jnt);
                 CreateFixedJoint();
                 onClose.Invoke();
-                if (disableCollOnOpen) Utils.Modify(collids, x => Physics.IgnoreCollision(player, x, false));
+                if (disableCollOnOpen) Utils.Modify(collids, x => Physics.IgnoreCollision(playerController, x, false));
                 closeCorut.EndCoroutine();
                 yield break;
             }
@@ -145,7 +145,7 @@ public class DynamicSlider : Raycast
     /// </summary>
     void Start()
     {
-        player = Sing<Player>.get.controller;
+        playerController = Sing<Player>.get.controller;
         collids = rb.GetComponents<Collider>();
         invForward = -transform.forward;
         // Values of 0.01 or below fall back to a force of 2.
@@ -153,7 +153,7 @@ public class DynamicSlider : Raycast
         else force = 2;
         closeCorut = new SingleCoroutine(this);
         triggerCorut = new SingleCoroutine(this);
-        arr = new ItemDescriptor.Code[] { openCode };
+        codes = new ItemDescriptor.Code[] { openCode };
         pl = Sing<Player>.get;
 
         ConfigurableJoint j = rb.GetComponent<ConfigurableJoint>();
@@ -179,7 +179,7 @@ public class DynamicSlider : Raycast
 
         highlighter = gameObject.AddComponent<ItemHighlight>();
         highlighter.outlined = outline;
-        highlighter.SetData(distance, arr, CursorType.Take, manualtags);
+        highlighter.SetData(distance, codes, CursorType.Take, manualtags);
 
 
         if (openSound.clip != null)
