@@ -32,7 +32,7 @@ public class Canister : CommandReceiver, ISaveable
     Player pl;
     CustomAnimator animator;
     private Transform fillpivot;
-    private ParticleSystem poiler;
+    private ParticleSystem pourParticles;
     private AudioSource source;
     private AudioClip opencap, endpour, pouring;
     private ICap cap;
@@ -74,8 +74,8 @@ public class Canister : CommandReceiver, ISaveable
         pl = Sing<Player>.get;
         animator = new CustomAnimator( this, pl);
         fillpivot = transform.GetChild(1);
-        poiler = transform.GetChild(2).GetComponent<ParticleSystem>();
-        poiler.gameObject.SetActive(false);
+        pourParticles = transform.GetChild(2).GetComponent<ParticleSystem>();
+        pourParticles.gameObject.SetActive(false);
     }
     public override void OnReceiveCommand(string tag, object source, object arg)
     {
@@ -136,13 +136,13 @@ public class Canister : CommandReceiver, ISaveable
         // The funnel pivot is used only when the target has a valid funnel and this canister
         // supports funnels; otherwise it aims at the target's own transform.
         Transform pivot = target.funnel.valid & supportFunnel ? target.funnel.pivot : target.transform;
-        Vector3 vc()
+        Vector3 pourPosition()
         {
             // Offsets the pivot by 1.3 times the neck-to-origin vector so the neck, not the
             // canister origin, ends up over the opening, and 0.09 above it.
             return pivot.position - neckToOrigin * 1.3f + pivot.up * 0.09f;
         }
-        Quaternion vd()
+        Quaternion pourRotation()
         {
             Vector3 ur = -Vector3.Lerp(Vector3.ProjectOnPlane(pl.cam.transform.right, Vector3.up), Vector3.up, 0.5f);
             Vector3 fw = Vector3.ProjectOnPlane(-pl.cam.transform.forward, pivot.up);
@@ -163,35 +163,35 @@ public class Canister : CommandReceiver, ISaveable
             if(!Input.GetKey(Controls.MouseHit))
             {
                 interrupted = true;
-                poiler.Stop();
-                poiler.gameObject.SetActive(false);
+                pourParticles.Stop();
+                pourParticles.gameObject.SetActive(false);
                 break;
             }
             timer += Time.deltaTime;
             delta = timer / period;
-            transform.position = Vector3.Lerp( itm.transform.parent.TransformPoint( itm.handPos ), vc(), curve.Evaluate(delta) );
-            transform.rotation = Quaternion.Lerp(itm.transform.parent.rotation * Quaternion.Euler(itm.handrot), vd(), delta);
+            transform.position = Vector3.Lerp( itm.transform.parent.TransformPoint( itm.handPos ), pourPosition(), curve.Evaluate(delta) );
+            transform.rotation = Quaternion.Lerp(itm.transform.parent.rotation * Quaternion.Euler(itm.handrot), pourRotation(), delta);
             // Particles start only in the last 5% of the tilt, so oil is not shown until the
             // canister is nearly tipped.
-            if( delta > 0.95f && !poiler.isPlaying )
+            if( delta > 0.95f && !pourParticles.isPlaying )
             {
-                poiler.gameObject.SetActive(true);
-                poiler.Play();
+                pourParticles.gameObject.SetActive(true);
+                pourParticles.Play();
             }
             yield return null;
         }
 
         if( !interrupted )
         {
-            transform.position = vc();
-            transform.rotation = vd();
+            transform.position = pourPosition();
+            transform.rotation = pourRotation();
         }
         System.Func<float, bool> func = target.Open(supportFunnel);
         source.clip = pouring;
         source.loop = true;
         source.Play();
         DataShower dataShower = Sing<DataShower>.get;
-        PoilDescriptor label = dataShower.ShowLabel<PoilDescriptor>( this );
+        PoilDescriptor pourLabel = dataShower.ShowLabel<PoilDescriptor>( this );
         // Each frame offers deltaTime * fillSpeed litres; at 0.25 L/s a 60 fps frame offers about
         // 0.004 L. The loop ends once the canister is empty or the target refuses, and pours nothing
         // after an interrupted tilt.
@@ -202,9 +202,9 @@ public class Canister : CommandReceiver, ISaveable
                 target.End();
                 break;
             }
-            label.UpdateLabel( this, target);
-            transform.position = vc();
-            transform.rotation = vd();
+            pourLabel.UpdateLabel( this, target);
+            transform.position = pourPosition();
+            transform.rotation = pourRotation();
             yield return null;
         }
         dataShower.HideLabel( this, -1);
@@ -221,7 +221,7 @@ public class Canister : CommandReceiver, ISaveable
         // transform is returned once the animation finishes.
         DynamicTransform dyn = ld.GetDynamicTransform( transform.position );
         Quaternion rt = transform.rotation;
-        poiler.Stop();
+        pourParticles.Stop();
         if( !interrupted )
             source.PlayOneShot( endpour );
         if( interrupted )
@@ -263,7 +263,7 @@ public class Canister : CommandReceiver, ISaveable
                 {
                     // The end callback hides particles and closes the cap even when the animation
                     // is cut short, and the Filling busy flag blocks other item actions meanwhile.
-                    animator.Animate( fill( iF, animator.coruter), () => { poiler.gameObject.SetActive(false); cap.OpenTank(false); }, new ItemBusy[]{ItemBusy.Filling});
+                    animator.Animate( fill( iF, animator.coruter), () => { pourParticles.gameObject.SetActive(false); cap.OpenTank(false); }, new ItemBusy[]{ItemBusy.Filling});
                 }
             }
         }

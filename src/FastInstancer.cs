@@ -9,17 +9,17 @@ using System;
 /// </summary>
 public class FastInstancer:MonoBehaviour {
     MeshRenderer[] objects;
-    List<Mesh> filters;
+    List<Mesh> meshes;
     Dictionary<Mesh,Tuple<Material,List<Matrix4x4>>> objs;
     void Start() {
-        filters=new List<Mesh>();
+        meshes=new List<Mesh>();
         objects=GetComponentsInChildren<MeshRenderer>();
         objs=new Dictionary<Mesh,Tuple<Material,List<Matrix4x4>>>();
         Utils.Modify(objects,delegate (MeshRenderer x) {
             Mesh mesh=x.GetComponent<MeshFilter>().sharedMesh;
             if (!objs.ContainsKey(mesh)) {
                 objs.Add(mesh,new Tuple<Material,List<Matrix4x4>>(x.sharedMaterial,new List<Matrix4x4>() { x.transform.localToWorldMatrix }));
-                filters.Add(mesh);
+                meshes.Add(mesh);
             }
             else {
                 objs[mesh].Item2.Add(x.transform.localToWorldMatrix);
@@ -29,7 +29,7 @@ public class FastInstancer:MonoBehaviour {
     }
     void Update() {
         // Only submesh 0 of each mesh is drawn, at most 1023 instances a call.
-        Utils.Modify(filters,x=>{
+        Utils.Modify(meshes,x=>{
             List<Matrix4x4> m=objs[x].Item2;
             for (int i=0;i<m.Count;i+=1023) {
                 Graphics.DrawMeshInstanced(x,0,objs[x].Item1,m.GetRange(i,Mathf.Min(1023,m.Count-i)).ToArray());
