@@ -62,12 +62,12 @@ public class Ibay : MonoBehaviour, IDay, INotifable, ISaveable
 	/// </summary>
 	public void RegisterEvent(Event eventype, Action act)
 	{
-		eventacts[eventype.tint()] -= act;
-		eventacts[eventype.tint()] += act;
+		eventacts[eventype.ToInt()] -= act;
+		eventacts[eventype.ToInt()] += act;
 	}
 	public void UnRegisterEvent(Event eventype, Action act)
 	{
-		eventacts[eventype.tint()] -= act;
+		eventacts[eventype.ToInt()] -= act;
 	}
 	/// <summary>
 	/// Same remove-then-add rule as RegisterEvent, so a timer callback fires once per tick.
@@ -105,7 +105,7 @@ public class Ibay : MonoBehaviour, IDay, INotifable, ISaveable
 			return new float[2];
 		var states = Enum.GetValues(typeof(ItemState));
 		float t = 1f / (states.Length - 1);
-		return new float[2] { t * (state.tint() - 1), t * state.tint() };
+		return new float[2] { t * (state.ToInt() - 1), t * state.ToInt() };
 	}
 
 	/// <summary>
@@ -207,7 +207,7 @@ public class Ibay : MonoBehaviour, IDay, INotifable, ISaveable
 
 		ibayitems.Register(x =>
 		{
-			eventacts[Event.ItemsChanged.tint()]();
+			eventacts[Event.ItemsChanged.ToInt()]();
 		});
 
 		// Every event slot starts as an empty delegate, so the ItemsChanged invoke above never

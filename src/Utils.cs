@@ -41,7 +41,7 @@ public static class Utils
         return res;
     }
 
-    public static int tint(this Enum e)
+    public static int ToInt(this Enum e)
     {
         return Convert.ToInt32(e);
     }
