@@ -257,13 +257,13 @@ public class Canister : CommandReceiver, ISaveable
     {
         if( pl.PushCast( out RaycastHit hit, 3))
         {
-            if( hit.transform.GetComponent( typeof( IFillable ) ) is IFillable iF )
+            if( hit.transform.GetComponent( typeof( IFillable ) ) is IFillable fillable )
             {
-                if( Request( iF, true))
+                if( Request( fillable, true))
                 {
                     // The end callback hides particles and closes the cap even when the animation
                     // is cut short, and the Filling busy flag blocks other item actions meanwhile.
-                    animator.Animate( fill( iF, animator.coruter), () => { pourParticles.gameObject.SetActive(false); cap.OpenTank(false); }, new ItemBusy[]{ItemBusy.Filling});
+                    animator.Animate( fill( fillable, animator.coruter), () => { pourParticles.gameObject.SetActive(false); cap.OpenTank(false); }, new ItemBusy[]{ItemBusy.Filling});
                 }
             }
         }

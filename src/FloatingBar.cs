@@ -27,16 +27,15 @@ public class FloatingBar:MonoBehaviour,IDragHandler,IPointerDownHandler {
         onChange.Invoke(progress);
     }
 
-    void SetPosition(Vector2 mousePositon) {
+    void SetPosition(Vector2 mousePosition) {
         Vector2 local;
         // If the point can't be mapped into the rect, progress stays unchanged.
-        if (!RectTransformUtility.ScreenPointToLocalPointInRectangle(rect,mousePositon,pl.cam,out local)) return;
+        if (!RectTransformUtility.ScreenPointToLocalPointInRectangle(rect,mousePosition,pl.cam,out local)) return;
         var size=rect.rect;
         // Maps local y to 0 at the bottom edge and 1 at the top, assuming a centred pivot. With
         // height 200, local.y 50 gives 0.75. Points outside the rect give values outside 0..1.
         local=new Vector2(local.x/size.width+0.5f,local.y/size.height+0.5f);
-        float val=local.y;
-        SetProgress(val);
+        SetProgress(local.y);
     }
 
     public void OnDrag(PointerEventData eventData) {

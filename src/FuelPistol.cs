@@ -31,7 +31,7 @@ public class FuelPistol:Raycast {
     public bool attached=false;
     bool clicked=false;
 
-    static Type typ=typeof(CommandReceiver);
+    static Type receiverType=typeof(CommandReceiver);
 
     [NonSerialized]
     public IFillable currFill;
@@ -78,7 +78,7 @@ public class FuelPistol:Raycast {
     /// </summary>
     bool Condition() {
         Item item=pl.GetCurrentItem();
-        return item==null||item.GetComponent(typ)==null;
+        return item==null||item.GetComponent(receiverType)==null;
     }
 
     public override void OnRaycast(float dist) {

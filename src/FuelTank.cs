@@ -59,9 +59,8 @@ public class FuelTank:Raycast,Canister.ICap,IFillable {
     }
 
     public void OpenTank(bool state) {
-        bool was=open;
         // Returns early when the state is unchanged, so the sound doesn't replay.
-        if (was==state) return;
+        if (open==state) return;
         open=state;
         if (open) {
             rend.sharedMesh=opened;
